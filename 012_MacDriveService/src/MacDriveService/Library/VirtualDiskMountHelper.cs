@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using IXDEFEN.Core;
+using IXDEFEN.Devices;
+using IXDEFEN.Storage;
+
+namespace MacDriveService.Library
+{
+    /// <summary>
+    /// Brings SoftRAID virtual disks online and writable, using its own storage provider apart from
+    /// the shared one.
+    /// </summary>
+    internal class VirtualDiskMountHelper : Disposable
+    {
+        private readonly IStorageProvider _storageProvider;
+
+        public VirtualDiskMountHelper()
+        {
+            _storageProvider = new StorageProvider();
+            _storageProvider.DiskArrived += OnDiskArrived;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            _storageProvider.DiskArrived -= OnDiskArrived;
+            ((IDisposable)_storageProvider).Dispose();
+        }
+
+        /// <summary>
+        /// Existing disks get the same handling as arrivals. Each step only changes a disk that
+        /// needs it, so a repeat is harmless.
+        /// </summary>
+        public void Start()
+        {
+            foreach (IDisk disk in _storageProvider.Disks)
+            {
+                OnDiskArrived(disk);
+            }
+        }
+
+        public static bool IsSoftRAIDVirtualDisk(IDevice device)
+        {
+            // Case-sensitive substring match against any hardware ID.
+            return device.HardwareIDs.Any(hwid => hwid.Contains("SoftRAID"));
+        }
+
+        public static bool IsSoftRAIDVirtualDisk(IDisk disk)
+        {
+            return IsSoftRAIDVirtualDisk(disk.DiskInterface.Device);
+        }
+
+        private void OnDiskArrived(object sender, DiskEventArgs e)
+        {
+            OnDiskArrived(e.Disk);
+        }
+
+        private void OnDiskArrived(IDisk disk)
+        {
+            if (!IsSoftRAIDVirtualDisk(disk))
+            {
+                return;
+            }
+
+            // Failures are swallowed so that one disk cannot stop the loop or break event
+            // delivery.
+            try
+            {
+                if (!disk.IsOnline)
+                {
+                    disk.IsOnline = true;
+                }
+
+                if (disk.IsReadOnly)
+                {
+                    disk.IsReadOnly = false;
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

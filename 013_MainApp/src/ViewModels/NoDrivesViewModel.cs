@@ -1,0 +1,14 @@
+using Caliburn.Micro;
+
+namespace MainApp.ViewModels
+{
+	/// <summary>
+	/// Empty screen shown when no supported volumes exist. The view supplies all content.
+	/// </summary>
+	class NoDrivesViewModel : Screen
+	{
+		public NoDrivesViewModel()
+		{
+		}
+	}
+}
