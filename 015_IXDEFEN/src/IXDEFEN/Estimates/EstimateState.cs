@@ -11,6 +11,8 @@ namespace IXDEFEN.Estimates
         [Description(@"Not Started. Ready to run.")]
         NotStarted = 0,
 
+        Unknown = NotStarted,
+
         [Description(@"Running. Estimating.")]
         Active = 1,
 

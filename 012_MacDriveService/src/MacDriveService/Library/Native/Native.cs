@@ -18,7 +18,7 @@ namespace MacDriveService.Library.Native
         /// The drivers must decode this same function code.
         /// </summary>
         public static int MACDRIVE_IOCTL_SET_DRIVER_PROPERTY = Ioctl.CTL_CODE(
-            FILE_DEVICE.FILE_DEVICE_UNKNOWN, 2118, METHOD.METHOD_BUFFERED, FILE.FILE_ANY_ACCESS);
+            FILE_DEVICE.UNKNOWN, 2118, METHOD.BUFFERED, FILE.ANY_ACCESS);
     }
 
     public struct DEVPROPKEY

@@ -1,6 +1,6 @@
 using System;
 
-namespace IXDEFEN.Storage.Core
+namespace IXDEFEN.Core
 {
 	public abstract class Disposable : IDisposable
 	{

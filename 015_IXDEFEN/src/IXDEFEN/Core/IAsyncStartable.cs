@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace IXDEFEN.Core
+{
+	public interface IAsyncStartable
+	{
+		Task StartAsync();
+	}
+}

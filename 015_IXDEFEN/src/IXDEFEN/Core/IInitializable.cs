@@ -1,0 +1,7 @@
+namespace IXDEFEN.Core
+{
+	public interface IInitializable
+	{
+		void Initialize();
+	}
+}
