@@ -1,0 +1,8 @@
+namespace IXDEFEN.Licenses.Flow
+{
+    public enum FlowType
+    {
+        Activate,
+        Reactivate,
+    }
+}

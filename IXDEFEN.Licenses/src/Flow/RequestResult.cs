@@ -1,0 +1,10 @@
+namespace IXDEFEN.Licenses.Flow
+{
+    public enum RequestResult
+    {
+        InvalidSerialNumber,
+        SerialNumberNakNak,
+        InvalidComputer,
+        ExpiredSerialNumber,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Licenses
+{
+    public enum LicenseUIIntent
+    {
+        RegisterLicense,
+    }
+}
