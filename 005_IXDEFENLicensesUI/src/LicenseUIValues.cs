@@ -246,7 +246,7 @@ namespace IXDEFEN.Licenses.UI
 
                 switch (_license.State)
                 {
-                    case LicenseState.NotValid:
+                    case LicenseState.Inactive:
                         return string.Format(Resources.LicenseIsNotActive, _parameters.ProductName);
                     case LicenseState.Expired:
                     case LicenseState.LimitedFunctionality:
@@ -304,7 +304,7 @@ namespace IXDEFEN.Licenses.UI
 
                 switch (_license.State)
                 {
-                    case LicenseState.NotValid:
+                    case LicenseState.Inactive:
                         return string.Format(Resources.LicenseRequired, _parameters.ProductName);
                     case LicenseState.Expired:
                         return string.Format(Resources.LicenseRequired, _parameters.ProductName);

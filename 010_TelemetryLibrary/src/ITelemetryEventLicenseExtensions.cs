@@ -46,7 +46,7 @@ namespace TelemetryLibrary
                     case LicenseState.Invalid:
                         @event.AddProperty("License: State", "Invalid");
                         break;
-                    case LicenseState.Active:
+                    case LicenseState.Valid:
                         @event.AddProperty("License: State", "Active");
                         if (license.HasBeenActivated)
                         {

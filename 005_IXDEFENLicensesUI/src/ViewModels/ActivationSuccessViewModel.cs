@@ -16,7 +16,7 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 					Title = string.Format( Properties.Resources.ActivationSuccessHeader, wizard.Parameters.LicenseName );
 					// The expiry date is shown only when one exists and the licence actually ended
 					// up Activated.
-					if( wizard.License.LicenseExpirationDate != null && wizard.License.State == LicenseState.Activated )
+					if( wizard.License.LicenseExpirationDate != null && wizard.License.State == LicenseState.Valid )
 					{
 						if( wizard.License.SubscriptionWillRenewAutomatically )
 						{

@@ -150,7 +150,7 @@ namespace MainApp.ViewModels
 
 			// For a valid licence, only the first date present is shown: the licence date, then
 			// the trial date, then the prerelease date.
-			switch (License.State)
+			switch (License?.State)
 			{
 				case LicenseState.Valid:
 					{
@@ -213,7 +213,7 @@ namespace MainApp.ViewModels
 								//
 								var installerType = Type.GetTypeFromProgID("WindowsInstaller.Installer");
 								var installer = (Installer)Activator.CreateInstance(installerType);
-								var products = installer.RelatedProducts[LicenseService.CurrentProductCode];
+								var products = installer.RelatedProducts[global::MacDrive.MacDriveMsiPackage.UpgradeCode];
 								if (products.Count > 0)
 								{
 									var productCode = products[0];
@@ -267,9 +267,8 @@ namespace MainApp.ViewModels
 					}
 					break;
 
-				// Unknown, invalid and any other state all get the invalid texts.
-				case LicenseState.Unknown:
-				case LicenseState.WindowsInvalid:
+				// Inactive, invalid, any other state and no licence all get the invalid texts.
+				case LicenseState.Inactive:
 				case LicenseState.Invalid:
 				default:
 					{

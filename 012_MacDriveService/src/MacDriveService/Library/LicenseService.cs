@@ -100,7 +100,7 @@ namespace MacDriveService.Library
 
         private void SendLicenseToDrivers()
         {
-            using (ILicense license = global::Licenses.LicenseProvider.Open())
+            ILicense license = global::Licenses.LicenseProvider.Open();
             {
                 // ContinueWith runs whether the refresh succeeded or failed, so the drivers get
                 // whatever state the license then holds.
@@ -125,7 +125,7 @@ namespace MacDriveService.Library
                             raidDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
                         }
                     }
-                });
+                }).ContinueWith((Task t) => license.Dispose());
             }
         }
 
@@ -139,7 +139,7 @@ namespace MacDriveService.Library
                 case LicenseState.Expired:
                     information.LicenseState = LICENSE_STATE.EXPIRED;
                     break;
-                case LicenseState.Unknown:
+                case LicenseState.Inactive:
                     information.LicenseState = LICENSE_STATE.UNKNOWN;
                     break;
                 case LicenseState.Valid:
@@ -152,11 +152,12 @@ namespace MacDriveService.Library
 
             // Uses the earlier of the trial and licence end dates, as a Windows file time in 100
             // ns UTC units. For example, a trial that ends 10 days before the licence gives the
-            // trial's time.
+            // trial's time. With neither date it is 0.
             information.ExpirationTime = new DateTime?[] { license.TrialExpirationDate, license.LicenseExpirationDate }
                 .Where(date => date.HasValue)
                 .Select(date => date.Value)
                 .Select(date => (ulong)date.ToFileTime())
+                .DefaultIfEmpty()
                 .Min();
             return information;
         }

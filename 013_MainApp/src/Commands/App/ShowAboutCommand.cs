@@ -67,7 +67,7 @@ namespace MainApp.Commands.App
             // Activated, licensed copies show the license expiration. Any other state shows the
             // prerelease expiration if one is set, so an expired license with a prerelease date
             // gets both wraps.
-            if (license != null && license.HasBeenActivated && license.State == LicenseState.Licensed)
+            if (license != null && license.HasBeenActivated && license.State == LicenseState.Valid)
             {
                 if (license.LicenseExpirationDate != null)
                 {
