@@ -74,7 +74,7 @@ namespace IXDEFEN.Devices {
       return devNode;
     }
 
-    public bool IsPresent {
+    public override bool IsPresent {
       // Looks the device up by ID on every read instead of using the cached devnode, so it
       // reflects the current tree; only NO_SUCH_DEVNODE maps to false.
       get {

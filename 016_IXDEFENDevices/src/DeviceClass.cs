@@ -20,6 +20,8 @@ namespace IXDEFEN.Devices {
       ClassGuid = classGuid;
     }
 
+    public static DeviceClass FromClassGuid(Guid classGuid) => new DeviceClass(classGuid);
+
 
     public override Guid ClassGuid { get; }
 

@@ -9,7 +9,7 @@ namespace IXDEFEN.Devices
     /// Registers for removal and custom events on one open device handle; Start must be called for
     /// any event to be raised, and Dispose unregisters.
     /// </summary>
-    public class DeviceHandleNotifications : IDisposable
+    public class DeviceHandleNotifications : IDeviceInterfaceInstanceEventsSource
     {
         private IntPtr _notificationHandle;
         private NativeMethods.CM_NOTIFY_CALLBACK _keepAliveReference;

@@ -6,6 +6,8 @@ namespace IXDEFEN.Devices {
       ClassGuid = classGuid;
     }
 
+    public static DeviceInterfaceClass FromClassGuid(Guid classGuid) => new DeviceInterfaceClass(classGuid);
+
 
     public Guid ClassGuid { get; }
 

@@ -10,7 +10,7 @@ namespace IXDEFEN.Devices
     /// Raises arrival and departure events for interfaces of one interface class once Start has
     /// succeeded.
     /// </summary>
-    public class DeviceInterfaceNotifications : IDisposable
+    public class DeviceInterfaceNotifications : IDeviceInterfaceEventsSource
     {
         readonly Guid _classGuid;
         private IntPtr _notificationHandle;

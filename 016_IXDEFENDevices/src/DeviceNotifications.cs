@@ -10,7 +10,7 @@ namespace IXDEFEN.Devices
     /// Raises start, removal and enumeration events for one device instance, or for every device
     /// when no instance ID is given.
     /// </summary>
-    public class DeviceNotifications : IDisposable
+    public class DeviceNotifications : IDeviceEventsSource
     {
         private IntPtr _notificationHandle;
         private NativeMethods.CM_NOTIFY_CALLBACK _keepAliveReference;

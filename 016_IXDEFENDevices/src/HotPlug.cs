@@ -27,7 +27,7 @@ namespace IXDEFEN.Devices {
         // built from an HRESULT.
         if (cr == CR.REMOVE_VETOED)
           throw Marshal.GetExceptionForHR(
-            HRESULT.FromWin32(ERROR.ERROR_DEVICE_IN_USE).Value);
+            HRESULT.FromWin32(NativeIO.ERROR.ERROR_DEVICE_IN_USE).Value);
 
         throw new DevicesException(cr);
       }

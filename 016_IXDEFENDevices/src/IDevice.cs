@@ -25,6 +25,11 @@ namespace IXDEFEN.Devices
         string FriendlyName { get; }
 
         /// <summary>
+        /// Gets a value indicating whether the device is present in the system.
+        /// </summary>
+        bool IsPresent { get; }
+
+        /// <summary>
         /// Gets the device parent. Device's parent is the next
         /// node up in the device tree.
         /// </summary>

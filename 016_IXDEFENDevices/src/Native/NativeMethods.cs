@@ -192,6 +192,13 @@ internal static class NativeMethods
     public static extern CR CM_Get_Device_Interface_List(ref Guid InterfaceClassGuid, string pDeviceID, [Out] IntPtr Buffer, int BufferLen, CM_GET_DEVICE_INTERFACE_LIST ulFlags);
 
     /// <summary>
+    /// Opens a device interface by its symbolic link; the handle is what device-handle
+    /// notifications are registered on.
+    /// </summary>
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+    public static extern Microsoft.Win32.SafeHandles.SafeFileHandle CreateFileW(string lpFileName, uint dwDesiredAccess, uint dwShareMode, IntPtr lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
+
+    /// <summary>
     /// Bound by entry-point name to RtlZeroMemory in kernel32. It clears unmanaged memory such as a
     /// notification filter before its fields are filled in, so that unused fields and padding stay
     /// zero. size is in bytes and must not go past the end of the allocation.
