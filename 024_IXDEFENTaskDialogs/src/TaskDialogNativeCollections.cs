@@ -29,7 +29,7 @@ namespace IXDEFEN.TaskDialogs
                     Marshal.StructureToPtr(new TASKDIALOG_BUTTON
                     {
                         pszButtonText = managedButton.Text,
-                        nButtonID = (short)managedButton.ID
+                        nButtonID = (int)managedButton.ID
                     }, ptr, false);
                     ptr = IntPtr.Add(ptr, Marshal.SizeOf(typeof(TASKDIALOG_BUTTON)));
                 }

@@ -58,12 +58,12 @@ namespace IXDEFEN.TaskDialogs.Native
     }
 
     /// <summary>
-    /// One entry per custom or radio button. nButtonID is a short, so an ID must fit in 16 bits.
+    /// One entry per custom or radio button. nButtonID is a native int.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 4)]
     internal struct TASKDIALOG_BUTTON
     {
-        public short nButtonID;
+        public int nButtonID;
 
         [MarshalAs(UnmanagedType.LPWStr)]
         public string pszButtonText;
