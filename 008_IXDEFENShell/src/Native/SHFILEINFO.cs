@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace IXDEFEN.Storage.Native
+namespace IXDEFEN.Shell.Native
 {
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
     internal struct SHFILEINFO
