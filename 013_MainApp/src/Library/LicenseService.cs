@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using Caliburn.Micro;
 using MainApp.Messages;
-using MainApp.Util;
 using IXDEFEN.Core;
 using IXDEFEN.Licenses;
 using IXDEFEN.Licenses.UI;

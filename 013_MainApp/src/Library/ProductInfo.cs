@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using IXDEFEN.Core;
 using IXDEFEN.RocketApp;
 using WindowsInstaller;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using Caliburn.Micro;
 
 using MainApp.Messages;
-using MainApp.Util;
 
 using IXDEFEN.Core;
 using IXDEFEN.Devices.Storage;

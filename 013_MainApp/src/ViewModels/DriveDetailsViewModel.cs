@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 
@@ -18,6 +19,8 @@ using MainApp.Library.Native;
 using MainApp.Messages;
 using MainApp.Modules.MountSelector.ViewModels;
 using MainApp.Properties;
+
+using ApfsVolume = MainApp.Library.ApfsVolume;
 
 using IXDEFEN.Devices.Storage;
 using IXDEFEN.Shell;
@@ -137,14 +140,15 @@ namespace MainApp.ViewModels
                 UpdateCurrentVolumeAndSnapshot();
             }
 
-            // A new timer is created on each view load, and it refreshes size figures every five
-            // minutes.
+            // Each view load starts a timer that refreshes size figures every five minutes until
+            // that view unloads.
             var timer = new DispatcherTimer()
             {
                 Interval = TimeSpan.FromMinutes(5)
             };
             timer.Tick += (sender, e) => UpdateSizeInfoAsync();
             timer.Start();
+            ((FrameworkElement)view).Unloaded += (sender, e) => timer.Stop();
         }
 
         private void UpdateCurrentVolumeAndSnapshot()
@@ -514,13 +518,13 @@ namespace MainApp.ViewModels
         {
             // After the dialog closes, the current volume and snapshot are re-read, whatever the
             // dialog changed.
-            await _windowManager.ShowDialogAsync(new MountWizardViewModel(_apfsVolume, selectSnapshot: false));
+            await _windowManager.ShowDialogAsync(new MountWizardViewModel(_apfsVolume, asSnapshots: false));
             UpdateCurrentVolumeAndSnapshot();
         }
 
         public async Task ChangeSnapshot()
         {
-            await _windowManager.ShowDialogAsync(new MountWizardViewModel(_apfsVolume, selectSnapshot: true));
+            await _windowManager.ShowDialogAsync(new MountWizardViewModel(_apfsVolume, asSnapshots: true));
             UpdateCurrentVolumeAndSnapshot();
         }
 

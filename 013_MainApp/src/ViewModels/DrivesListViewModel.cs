@@ -45,11 +45,6 @@ namespace MainApp.ViewModels
 			get { return _selectedDrive; }
 			set
 			{
-				// Null is ignored, so a binding that clears the selection leaves the last drive
-				// and its details in place.
-				if (value == null)
-					return;
-
 				Set(ref _selectedDrive, value);
 
 				DetailsContent = SelectedDrive != null ?

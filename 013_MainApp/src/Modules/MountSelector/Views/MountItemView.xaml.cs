@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MainApp.Modules.MountSelector.Views
+{
+	public partial class MountItemView : UserControl
+	{
+		public MountItemView()
+		{
+			InitializeComponent();
+		}
+	}
+}

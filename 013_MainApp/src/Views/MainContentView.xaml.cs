@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MainApp.Views
+{
+    public partial class MainContentView : UserControl
+    {
+        public MainContentView()
+        {
+            InitializeComponent();
+        }
+    }
+}
