@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -81,7 +82,7 @@ namespace IXDEFEN.Devices.Serialization
             foreach (var propertyKey in properties.Keys)
             {
                 // Keys whose value cannot be read are left out of the file.
-                if (properties.TryGetValue(propertyKey, out object value))
+                if (!_nonSerializableProperties.Contains(propertyKey) && properties.TryGetValue(propertyKey, out object value))
                 {
                     WriteProperty(writer, propertyKey, value);
                 }
@@ -116,27 +117,27 @@ namespace IXDEFEN.Devices.Serialization
             // Types must match exactly, not by assignability. Any other type falls through to the
             // unknown-type marker.
             if (value.GetType() == typeof(byte))
-                writer.WriteString(((byte)value).ToString());
+                writer.WriteString(((byte)value).ToString(CultureInfo.InvariantCulture));
             else if (value.GetType() == typeof(sbyte))
-                writer.WriteString(((sbyte)value).ToString());
+                writer.WriteString(((sbyte)value).ToString(CultureInfo.InvariantCulture));
 
             else if (value.GetType() == typeof(ushort))
-                writer.WriteString(((ushort)value).ToString());
+                writer.WriteString(((ushort)value).ToString(CultureInfo.InvariantCulture));
             else if (value.GetType() == typeof(short))
-                writer.WriteString(((short)value).ToString());
+                writer.WriteString(((short)value).ToString(CultureInfo.InvariantCulture));
 
             else if (value.GetType() == typeof(uint))
-                writer.WriteString(((uint)value).ToString());
+                writer.WriteString(((uint)value).ToString(CultureInfo.InvariantCulture));
             else if (value.GetType() == typeof(int))
-                writer.WriteString(((int)value).ToString());
+                writer.WriteString(((int)value).ToString(CultureInfo.InvariantCulture));
 
             else if (value.GetType() == typeof(ulong))
-                writer.WriteString(((ulong)value).ToString());
+                writer.WriteString(((ulong)value).ToString(CultureInfo.InvariantCulture));
             else if (value.GetType() == typeof(long))
-                writer.WriteString(((long)value).ToString());
+                writer.WriteString(((long)value).ToString(CultureInfo.InvariantCulture));
 
             else if (value.GetType() == typeof(double))
-                writer.WriteString(((double)value).ToString());
+                writer.WriteString(((double)value).ToString(CultureInfo.InvariantCulture));
 
             else if (value.GetType() == typeof(string))
                 writer.WriteString((string)value);

@@ -1,6 +1,7 @@
 using IXDEFEN.Core;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -33,22 +34,22 @@ namespace IXDEFEN.Devices.Serialization
                 case "string": return propertyElement.Value;
                 case "guid": return Guid.Parse(propertyElement.Value);
 
-                case "double": return double.Parse(propertyElement.Value);
+                case "double": return double.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
 
-                case "sbyte": return sbyte.Parse(propertyElement.Value);
-                case "byte": return byte.Parse(propertyElement.Value);
+                case "sbyte": return sbyte.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
+                case "byte": return byte.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
 
-                case "uint16": return ushort.Parse(propertyElement.Value);
-                case "int16": return short.Parse(propertyElement.Value);
+                case "uint16": return ushort.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
+                case "int16": return short.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
 
-                case "uint32": return uint.Parse(propertyElement.Value);
-                case "int32": return int.Parse(propertyElement.Value);
+                case "uint32": return uint.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
+                case "int32": return int.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
 
-                case "uint64": return ulong.Parse(propertyElement.Value);
-                case "int64": return long.Parse(propertyElement.Value);
+                case "uint64": return ulong.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
+                case "int64": return long.Parse(propertyElement.Value, CultureInfo.InvariantCulture);
 
                 case "boolean": return bool.Parse(propertyElement.Value);
-                case "datetime": return DateTime.Parse(propertyElement.Value);
+                case "datetime": return DateTime.Parse(propertyElement.Value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 
                 case "byte[]": return ParseByteArray(propertyElement.Value);
 
