@@ -1,0 +1,24 @@
+using System;
+using IXDEFEN.RocketApp;
+using Xunit;
+
+namespace MacDrive.Tests.RocketApp
+{
+    public class CommandLineArgsTests
+    {
+        [Fact]
+        public void ReadsSwitchesParametersAndUnnamedArguments()
+        {
+            var args = new CommandLineArgs(new[] { "/TestCulture", "de-DE", "-f", "a", "file.txt", "-f", "b", "/telemetry:crashreporter" });
+
+            Assert.Equal("de-DE", args.Parameter("-testculture", null));
+            Assert.Equal(new[] { "a", "b" }, args.Parameters("F"));
+            Assert.True(args.Switch("/TELEMETRY:CRASHREPORTER", false));
+            Assert.False(args.Switch("quiet", false));
+            // Only slash-prefixed names take their value out of the unnamed arguments.
+            Assert.Equal(new[] { "-f", "a", "file.txt", "-f", "b" }, args.Unnamed);
+            Assert.Equal(42, args.Parameter("count", 42));
+            Assert.Throws<ArgumentException>(() => new CommandLineArgs(new[] { "/testculture" }).Parameter("testculture", null));
+        }
+    }
+}
