@@ -1,0 +1,7 @@
+namespace IXDEFEN.Wizards
+{
+	public interface IPageContext
+	{
+		Navigator Navigator { get; }
+	}
+}
