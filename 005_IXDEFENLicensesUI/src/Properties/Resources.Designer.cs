@@ -369,7 +369,7 @@ namespace IXDEFEN.Licenses.UI.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Enter Activation ID:.
+        ///   Looks up a localized string similar to The serial number is not valid for {0}. Please check it and try again..
         /// </summary>
         public static string InvalidLicenseMessage
         {
@@ -811,7 +811,7 @@ namespace IXDEFEN.Licenses.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Support and updates will expire on {0}.
+        ///   Looks up a localized string similar to Support and updates will expire on {1}.
         /// </summary>
         public static string SupportWillExpireOnDate {
             get {

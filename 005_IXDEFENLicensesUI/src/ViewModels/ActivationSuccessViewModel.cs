@@ -35,7 +35,7 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 
 				case Flow.FlowType.Reactivate:
 					Title = string.Format( Properties.Resources.ReactivationSuccessHeader, wizard.Parameters.LicenseName );
-					ContentText = string.Format( Properties.Resources.ReactivataionSuccessMessage, wizard.Parameters.LicenseName );
+					ContentText = string.Format( Properties.Resources.ReactivataionSuccessMessage, wizard.Parameters.LicenseName, wizard.License.LicenseExpirationDate );
 					break;
 
 				default:

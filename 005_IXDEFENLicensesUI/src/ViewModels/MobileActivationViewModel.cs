@@ -5,7 +5,6 @@ using IXDEFEN.Licenses.Flow;
 using IXDEFEN.Licenses.UI.Properties;
 using IXDEFEN.Wizards;
 using QRCoder;
-using QRCoder.Xaml;
 
 namespace IXDEFEN.Licenses.UI.ViewModels
 {

@@ -1,0 +1,71 @@
+using Caliburn.Micro;
+using IXDEFEN.Licenses.Flow;
+using IXDEFEN.Licenses.UI.Properties;
+using IXDEFEN.Wizards;
+
+namespace IXDEFEN.Licenses.UI.ViewModels
+{
+	/// <summary>
+	/// First page: the licence's state and the ways on from it. Next starts the flow of the chosen
+	/// way, activating a serial number or reactivating with a different one, at the serial number
+	/// prompt.
+	/// </summary>
+	class StartPageViewModel : PropertyChangedBase, IPage
+	{
+		private readonly LicenseWizard _wizard;
+		private IPageContext _pageContext;
+		private bool _useSerialNumber;
+		private bool _useDifferentLicense;
+
+		public StartPageViewModel( LicenseWizard wizard )
+		{
+			_wizard = wizard;
+			Values = wizard is UpgradeWizard ? (ILicenseUIValues)new UpgradeUIValues( wizard.License, wizard.Parameters ) : new LicenseUIValues( wizard.License, wizard.Parameters );
+		}
+
+		public ILicenseUIValues Values { get; }
+
+		public void Initialize( IPageContext context )
+		{
+			_pageContext = context;
+			_pageContext.Navigator.Elements.Next.State = UseSerialNumber || UseDifferentLicense ? NavigationElementState.Enabled : NavigationElementState.Activated;
+			_pageContext.Navigator.Elements.Next.Invoking += ( s, e ) =>
+			{
+				e.Cancel = true;
+				_wizard.CurrentFlow = new LicenseFlow( _wizard.License, UseDifferentLicense ? FlowType.Reactivate : FlowType.Activate );
+				_pageContext.Navigator.NavigateTo( new SerialNumberPromptViewModel( _wizard ), NavigateOptions.ClickForward );
+			};
+		}
+
+		public string SerialNumberOptionText => Resources.AlreadyHaveLicense;
+		public string SerialNumberOptionDescription => string.Format( Resources.ActivateLicenseWithSerialNumber, _wizard.Parameters.ProductName );
+		public string DifferentLicenseOptionText => Resources.RenewLicense;
+		public string DifferentLicenseOptionDescription => Resources.HaveDifferentLicense;
+
+		public bool UseSerialNumber
+		{
+			get { return _useSerialNumber; }
+			set
+			{
+				Set( ref _useSerialNumber, value );
+				if( value )
+				{
+					_pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
+				}
+			}
+		}
+
+		public bool UseDifferentLicense
+		{
+			get { return _useDifferentLicense; }
+			set
+			{
+				Set( ref _useDifferentLicense, value );
+				if( value )
+				{
+					_pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
+				}
+			}
+		}
+	}
+}
