@@ -119,8 +119,10 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 					case FlowType.Reactivate:
 						return string.Format( Resources.ReactivatingTitle, _wizard.Parameters.ProductName );
 
+					case FlowType.Deactivate:
+						return Resources.DeactivateProgressTitle;
+
 					default:
-						// The page supports only the Activate and Reactivate flows.
 						throw new InvalidOperationException();
 				}
 			}

@@ -38,6 +38,11 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 					ContentText = string.Format( Properties.Resources.ReactivataionSuccessMessage, wizard.Parameters.LicenseName, wizard.License.LicenseExpirationDate );
 					break;
 
+				case Flow.FlowType.Deactivate:
+					Title = Properties.Resources.DeactivationSuccessHeader;
+					ContentText = Properties.Resources.DeactivationSuccessMessage;
+					break;
+
 				default:
 					// Any other flow type throws here, as it does in the progress page.
 					throw new InvalidOperationException();

@@ -4,5 +4,6 @@ namespace IXDEFEN.Licenses.Flow
     {
         Activate,
         Reactivate,
+        Deactivate,
     }
 }

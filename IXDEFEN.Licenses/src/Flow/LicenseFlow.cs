@@ -9,8 +9,9 @@ namespace IXDEFEN.Licenses.Flow
 {
     /// <summary>
     /// Steps through activation: a serial number, then the server's activation of it; when the
-    /// server doesn't answer, an activation ID got elsewhere for this computer's ID. Properties:
-    /// "serialNumber", "computerID", "activationID" (strings) and "requestResult" (boxed int).
+    /// server doesn't answer, an activation ID got elsewhere for this computer's ID. Deactivation
+    /// is the server's release of the activation, in one step. Properties: "serialNumber",
+    /// "computerID", "activationID" (strings) and "requestResult" (boxed int).
     /// </summary>
     public class LicenseFlow : IDisposable
     {
@@ -53,6 +54,13 @@ namespace IXDEFEN.Licenses.Flow
         {
             string serialNumber = (string)GetProperty("serialNumber");
             string computerID = (string)GetProperty("computerID");
+            if (FlowType == FlowType.Deactivate)
+            {
+                // One step: the server releases this computer's activation.
+                LicenseServer.Deactivate(serialNumber, computerID);
+                return FlowElement.ActivateCompleteRequest;
+            }
+
             switch (_element)
             {
                 case FlowElement.ActivateActivityRequest:
