@@ -71,12 +71,12 @@ namespace MainApp.Library
                 // refresh faulted.
                 this.License.RefreshAsync().ContinueWith(t =>
                 {
-                    Application.Current.Dispatcher.Invoke(() =>
+                    Application.Current.Dispatcher.Invoke(async () =>
                     {
                         var windowManager = IoC.Get<IWindowManager>();
                         using (var wizard = new LicenseWizard(this.License, new Licenses.LicenseUIParameters(this.License, Licenses.LicenseUIIntent.RegisterLicense)))
                         {
-                            windowManager.ShowDialogAsync(wizard.WindowViewModel);
+                            await windowManager.ShowDialogAsync(wizard.WindowViewModel);
                         }
                     });
                 });
