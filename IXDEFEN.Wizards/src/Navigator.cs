@@ -7,7 +7,7 @@ namespace IXDEFEN.Wizards
 	/// <summary>
 	/// Walks a wizard's pages. The last page is the current one and those before it are the way
 	/// back. Each navigation resets the elements (texts, states, handlers) before the page's
-	/// Initialize sets its own.
+	/// Initialize sets its own, and the page is shown once initialized.
 	/// </summary>
 	public class Navigator : PropertyChangedBase, IPageContext
 	{
@@ -77,8 +77,8 @@ namespace IXDEFEN.Wizards
 			Elements.Finish.Reset("Finish", NavigationElementState.Hidden);
 			Elements.Cancel.Reset("Cancel", NavigationElementState.Enabled);
 
-			NotifyOfPropertyChange(nameof(CurrentPage));
 			CurrentPage?.Initialize(this);
+			NotifyOfPropertyChange(nameof(CurrentPage));
 		}
 	}
 }
