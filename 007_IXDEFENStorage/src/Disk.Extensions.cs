@@ -14,11 +14,11 @@ namespace IXDEFEN.Storage
 
         /// <summary>
         /// Identity and equality follow the underlying device interface, not the VDS object id,
-        /// which can change.
+        /// which can change. Without an interface, identity is the object itself.
         /// </summary>
-        public override int GetHashCode() => DiskInterface.GetHashCode();
+        public override int GetHashCode() => DiskInterface?.GetHashCode() ?? base.GetHashCode();
 
-        public override bool Equals(object obj) => DiskInterface.Equals((obj as Disk)?.DiskInterface);
+        public override bool Equals(object obj) => DiskInterface != null ? DiskInterface.Equals((obj as Disk)?.DiskInterface) : base.Equals(obj);
 
         public override string ToString() => $"Disk {DeviceNumber}: {FriendlyName} ({DeviceType})";
 

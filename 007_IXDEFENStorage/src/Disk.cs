@@ -60,8 +60,8 @@ namespace IXDEFEN.Storage
             DeviceNumber = DeviceNumberHelper.FromPath(FilePath);
             DeviceType = properties.dwDeviceType;
 
-            // DiskInterface stays null when no device interface matches the path. GetHashCode and
-            // Equals dereference it, so a Disk without one will throw there.
+            // DiskInterface stays null when no device interface matches the path; such a Disk is
+            // equal only to itself.
             if (StorageProvider.DeviceProvider.DeviceInterfaces.TryGet(FilePath, out IDeviceInterface deviceInterface))
             {
                 DiskInterface = deviceInterface;

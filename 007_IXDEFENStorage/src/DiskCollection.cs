@@ -1,8 +1,6 @@
-using IXDEFEN.Devices.StorageAdapter;
 using IXDEFEN.Storage.Com;
 using IXDEFEN.Storage.Core;
 using IXDEFEN.Storage.Native;
-using IXDEFEN.Storage.SafeInterop;
 using IXDEFEN.Storage.Vds;
 using System;
 using System.Collections.Generic;
@@ -74,7 +72,7 @@ namespace IXDEFEN.Storage
       }
       // A disk arriving on an interface already in the list replaces that entry, with a departure
       // event for the old one.
-      var previousDisk = InternalList.Where(d => d.DiskInterface.Equals(disk.DiskInterface)).FirstOrDefault();
+      var previousDisk = InternalList.Where(d => d.Equals(disk)).FirstOrDefault();
       if(previousDisk!=null)
       {
         Remove(previousDisk, StorageProvider.InvokeDiskDeparted);
@@ -90,14 +88,8 @@ namespace IXDEFEN.Storage
       {
         return;
       }
-      // Disposing inside the block and then again at its end relies on Disk.Dispose tolerating
-      // repeated calls.
-      using(disk)
-      {
-        Remove(disk, StorageProvider.InvokeDiskDeparted);
-        StorageProvider.InvokeDiskDeparted(disk);
-        disk.Dispose();
-      }
+      // Remove disposes the disk and raises DiskDeparted.
+      Remove(disk, StorageProvider.InvokeDiskDeparted);
     }
 
     internal void OnDiskModified(Guid diskID)

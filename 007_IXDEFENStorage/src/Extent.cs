@@ -1,5 +1,4 @@
 using IXDEFEN.Storage.Com;
-using IXDEFEN.Storage.SafeInterop;
 using IXDEFEN.Storage.Vds;
 
 namespace IXDEFEN.Storage

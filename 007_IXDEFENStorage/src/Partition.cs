@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using IXDEFEN.Storage.Core;
 using IXDEFEN.Storage.Helpers;
+using IXDEFEN.NativeIO;
 using IXDEFEN.Storage.Vds;
 
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IXDEFEN.Storage.Core;
+using IXDEFEN.NativeIO;
 using IXDEFEN.Storage.Vds;
 
 

@@ -58,6 +58,10 @@ namespace IXDEFEN.Storage
         Unknown = 0,
         MBR = 1,
         GPT = 2,
+        /// <summary>
+        /// The service reports a disk without a partition table as unknown.
+        /// </summary>
+        RAW = Unknown,
     }
 
     internal enum Transitionstate

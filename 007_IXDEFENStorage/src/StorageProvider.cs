@@ -6,7 +6,6 @@ using IXDEFEN.Storage.Core;
 using IXDEFEN.Storage.Exceptions;
 using IXDEFEN.Storage.Native;
 using IXDEFEN.Storage.Queues;
-using IXDEFEN.Storage.SafeInterop;
 using IXDEFEN.Storage.Vds;
 using System;
 using System.Collections.Generic;
@@ -158,10 +157,10 @@ namespace IXDEFEN.Storage
     private static void PumpDispatcherUntil(Task task)
     {
       DispatcherFrame frame = new DispatcherFrame();
-      // The continuation must run on this dispatcher to clear the frame;
-      // FromCurrentSynchronizationContext throws if the calling thread has no synchronization
-      // context.
-      task.ContinueWith(t => frame.Continue = false, TaskScheduler.FromCurrentSynchronizationContext());
+      // The frame is cleared on this dispatcher, which the calling thread has whether or not it has
+      // a synchronization context.
+      Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
+      task.ContinueWith(t => dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() => frame.Continue = false)));
       // Blocks here while still pumping this dispatcher, so work the VDS queue posts back to this
       // thread can run instead of deadlocking.
       Dispatcher.PushFrame(frame);

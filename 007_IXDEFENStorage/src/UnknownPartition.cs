@@ -1,5 +1,4 @@
 using IXDEFEN.Storage.Exceptions;
-using IXDEFEN.Storage.SafeInterop;
 using IXDEFEN.Storage.Vds;
 
 namespace IXDEFEN.Storage

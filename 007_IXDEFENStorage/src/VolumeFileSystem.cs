@@ -1,9 +1,8 @@
-using IXDEFEN.Devices.StorageAdapter;
 using IXDEFEN.Storage.Com;
 using IXDEFEN.Storage.Core;
 using IXDEFEN.Storage.Exceptions;
 using IXDEFEN.Storage.Native;
-using IXDEFEN.Storage.SafeInterop;
+using IXDEFEN.NativeIO;
 using IXDEFEN.Storage.Vds;
 using System;
 

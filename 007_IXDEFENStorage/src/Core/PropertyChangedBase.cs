@@ -1,3 +1,4 @@
+using IXDEFEN.Core;
 using IXDEFEN.Storage.Queues;
 using System.Collections.Generic;
 using System.ComponentModel;

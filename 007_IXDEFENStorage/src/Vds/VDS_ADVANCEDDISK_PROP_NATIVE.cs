@@ -64,6 +64,5 @@ internal struct VDS_ADVANCEDDISK_PROP_NATIVE : IDisposable
         VdsPtr.Free(ref pwszFirmwareVersion);
         VdsPtr.Free(ref pwszManufacturer);
         VdsPtr.Free(ref pwszModel);
-        VdsPtr.Free(ref pwszModel);
     }
 }

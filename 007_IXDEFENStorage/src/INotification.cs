@@ -1,0 +1,9 @@
+namespace IXDEFEN.Storage
+{
+    /// <summary>
+    /// Marks the typed members of a service notification.
+    /// </summary>
+    internal interface INotification
+    {
+    }
+}
