@@ -53,7 +53,8 @@ namespace IXDEFEN.Devices
         }
 
         /// <summary>
-        /// Device-handle notifications that own the handle they are registered on.
+        /// Device-handle notifications that own the handle they are registered on and close it
+        /// when the device is about to be removed.
         /// </summary>
         private class DeviceInterfaceHandleNotifications : DeviceHandleNotifications
         {
@@ -62,6 +63,8 @@ namespace IXDEFEN.Devices
             public DeviceInterfaceHandleNotifications(SafeFileHandle handle) : base(handle)
             {
                 _handle = handle;
+                // An open handle would refuse the removal the system asks about.
+                DeviceQueryRemove += (sender, e) => _handle.Dispose();
             }
 
             protected override void Dispose(bool disposing)
