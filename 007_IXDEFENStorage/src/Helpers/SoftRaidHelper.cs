@@ -91,7 +91,7 @@ namespace IXDEFEN.Storage.Helpers
 		{
 			// Matches hardware IDs containing either tag; String.Contains compares
 			// case-sensitively.
-			return diskInterface.Device.HardwareIDs.Any(h => h.Contains("SoftRAID") || h.Contains("ApplRAID"));
+			return diskInterface.Device.IsSoftRAIDVirtualDisk() || diskInterface.Device.IsAppleRAIDVirtualDisk();
 		}
 	}
 }
