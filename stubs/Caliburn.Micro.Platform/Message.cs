@@ -39,7 +39,7 @@ namespace Caliburn.Micro
 				string[] args = match.Groups["args"].Value.Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
 
 				Trigger trigger = new Trigger(element, match.Groups["method"].Value, args);
-				eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, trigger, nameof(Trigger.Raised)));
+				eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, trigger, typeof(Trigger).GetMethod(nameof(Trigger.Raised))));
 			}
 		}
 

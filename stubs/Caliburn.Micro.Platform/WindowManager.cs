@@ -41,7 +41,9 @@ namespace Caliburn.Micro
 				WindowStartupLocation = WindowStartupLocation.CenterScreen,
 			};
 
-			ViewModelBinder.Bind(rootModel, window, null);
+			// A view put in a window is bound itself, so its x:Name elements are found.
+			ViewModelBinder.Bind(rootModel, view, null);
+			window.DataContext = rootModel;
 
 			if (rootModel is IHaveDisplayName && !BindingOperations.IsDataBound(window, Window.TitleProperty))
 				window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Mode = BindingMode.OneWay });

@@ -68,7 +68,8 @@ namespace Caliburn.Micro
 		{
 			foreach (object view in views)
 			{
-				if (Window.GetWindow(view as DependencyObject) is Window window)
+				// A window view, or a view the window manager put in a window of its own.
+				if ((view as Window ?? (view as FrameworkElement)?.Parent as Window) is Window window)
 				{
 					return ct =>
 					{
