@@ -278,8 +278,7 @@ internal class ClientPipeline : Disposable, IStartable
                 return;
             }
         }
-        // Unlike progress and continuation, the status payload is unpacked without a null check.
-        var payload = status.Payload.Unpack(_messageDescriptors.TypeRegistry);
+        var payload = status.Payload?.Unpack(_messageDescriptors.TypeRegistry);
         try
         {
             job.OnStatus(payload);

@@ -6,11 +6,11 @@ namespace IXDEFEN.Jobs.Client
     public static class IJobsClientExtensions
     {
         /// <summary>
-        /// Passes CancellationToken.None, so the built job cannot be cancelled through a token.
+        /// Same as the client's own Job; the built job is cancelled through IJob.Cancel.
         /// </summary>
         public static IJobBuilder Job(this IJobsClient jobsClient, IMessage payload)
         {
-            return jobsClient.Job(payload, CancellationToken.None);
+            return jobsClient.Job(payload);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ internal static class LogProvider
         if (logOptions.Count == 1 && logOptions.Keys.First().ToLower() == "format")
         {
             // Validates only: an unknown format throws, and a valid one is ignored.
-            Enum.Parse<LogFormat>(logOptions.Values.First(), true);                
+            Enum.Parse(typeof(LogFormat), logOptions.Values.First(), true);                
         }
         else if (logOptions.Count > 0)
         {

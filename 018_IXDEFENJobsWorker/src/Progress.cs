@@ -1,6 +1,7 @@
 using System;
 using Google.Protobuf;
 using IXDEFEN.Estimates;
+using IXDEFEN.Jobs.Framework;
 
 namespace IXDEFEN.Jobs.Worker;
 
@@ -19,7 +20,7 @@ internal class Progress : IProgress
     }
 
     public IMessage Payload { get; private set; }
-    public ProgressMessage.Types.State State { get; private set; }
+    public ProgressMessage.Types.State State => (ProgressMessage.Types.State)_remainingTimeEstimate.State;
 
     /// <summary>
     /// Payload is stored before the estimate updates, so listeners triggered by that update already

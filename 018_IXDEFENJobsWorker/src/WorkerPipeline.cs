@@ -7,7 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
-using IXDEFEN.Jobs;
+using IXDEFEN.Jobs.Framework;
 
 namespace IXDEFEN.Jobs.Worker;
     
@@ -30,8 +30,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
 
         _transport = serviceProvider.GetRequiredService<ITransport>();
         _transport.ReceivedFrame += Transport_ReceivedFrame;
-        // The pipeline raises Stopped both when the transport stops and when a StopWorkerMessage
-        // arrives.
+        // The pipeline raises Stopped when the transport stops.
         _transport.Stopped += (sender, e) => Stopped?.Invoke(this, EventArgs.Empty);
     }
 
@@ -40,8 +39,6 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
     public void Start()
     {
         _transport.Start();
-        // The started notice is not awaited, so a send failure is not observed here.
-        _ = SendMessageAsync(new WorkerStartedMessage());
     }
 
     protected override void Dispose(bool disposing)
@@ -64,7 +61,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
         // Registered before sending so a fast response always finds its context.
         _continuationRequestContextsByRequestID[requestID] = continuationRequestContext;
             
-        await SendMessageAsync(continuationRequestMessage);
+        await SendMessageAsync(new Frame { ContinuationRequest = continuationRequestMessage });
 
         // Stays pending forever if the job ends first, since the context is then discarded without
         // being completed.
@@ -73,21 +70,18 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
 
     internal async Task SendStatusUpdateAsync(Guid jobID, IMessage payload)
     {
-        var statusUpdateMessage = new StatusUpdateMessage()
+        var statusUpdateMessage = new StatusMessage()
         {
             JobID = jobID.ToByteString(),
             Payload = payload == null ? null : Google.Protobuf.WellKnownTypes.Any.Pack(payload),
         };
 
-        await SendMessageAsync(statusUpdateMessage);
+        await SendMessageAsync(new Frame { Status = statusUpdateMessage });
     }
 
     private void Transport_ReceivedFrame(object sender, FrameEventArgs e)
     {
-        // Each frame must hold exactly one packed Any; a malformed frame throws on the transport's
-        // event thread.
-        var message = Google.Protobuf.WellKnownTypes.Any.Parser.ParseFrom(e.Frame);
-        OnReceivedMessage(message);
+        OnReceivedMessage(e.Frame);
     }
 
     public async Task<IMessage> RequestAsync(IMessage payload)
@@ -97,36 +91,29 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
         return await Invoke(payload, jobContext);
     }
 
-    void OnReceivedMessage(Google.Protobuf.WellKnownTypes.Any message)
+    void OnReceivedMessage(Frame message)
     {
-        if (message.Is(StopWorkerMessage.Descriptor))
+        if (message.Request is { } requestMessage)
         {
-            Stopped?.Invoke(this, EventArgs.Empty);
-        }
-        else if (message.Is(RequestMessage.Descriptor))
-        {
-            var requestMessage = message.Unpack<RequestMessage>();
 
             // Not awaited, so several requests can run at once; HandleAsync reports failures
             // itself.
             _ = HandleAsync(requestMessage);                
         }
-        else if (message.Is(CancelMessage.Descriptor))
+        else if (message.Cancel is { } cancelRequestMessage)
         {
-            var cancelRequestMessage = message.Unpack<CancelMessage>();
 
             Handle(cancelRequestMessage);
         }
-        else if (message.Is(ContinuationResponseMessage.Descriptor))
+        else if (message.ContinuationResponse is { } continuationResponseMessage)
         {
-            var continuationResponseMessage = message.Unpack<ContinuationResponseMessage>();
 
             Handle(continuationResponseMessage);
         }
         else
         {
             // Unrecognized message types throw back into the transport's receive handler.
-            throw new InvalidOperationException($"Unknown message type: {message.TypeUrl}.");
+            throw new InvalidOperationException($"Unknown message type: {message.MessageCase}.");
         }
     }
         
@@ -278,7 +265,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
             }
         };
 
-        await SendMessageAsync(resultMessage);
+        await SendMessageAsync(new Frame { Result = resultMessage });
     }
 
     private async Task SendJobFailedAsync(Guid jobID, IMessage requestPayload, Exception exception)
@@ -286,7 +273,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
         var resultMessage = new ResultMessage()
         {
             JobID = jobID.ToByteString(),
-            Outcome = new IXDEFEN.Jobs.Outcome()
+            Outcome = new Outcome()
             {
                 Failed = new Outcome.Types.Failed()
                 {
@@ -295,7 +282,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
             }
         };
 
-        await SendMessageAsync(resultMessage);
+        await SendMessageAsync(new Frame { Result = resultMessage });
     }
 
     private async Task SendJobProgressAsync(Guid jobID, Progress progress)
@@ -312,7 +299,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
             Payload = progress.Payload == null ? null : Google.Protobuf.WellKnownTypes.Any.Pack(progress.Payload),
         };
 
-        await SendMessageAsync(progressMessage);
+        await SendMessageAsync(new Frame { Progress = progressMessage });
     }
 
     private async Task SendJobStartedAsync(Guid jobID)
@@ -322,7 +309,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
             JobID = jobID.ToByteString()
         };
 
-        await SendMessageAsync(jobStartedMessage);
+        await SendMessageAsync(new Frame { JobStarted = jobStartedMessage });
     }
 
     private async Task SendJobSucceededAsync(Guid jobID, IMessage requestPayload, IMessage successPayload)
@@ -339,11 +326,11 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
             }
         };
 
-        await SendMessageAsync(resultMessage);
+        await SendMessageAsync(new Frame { Result = resultMessage });
     }
 
-    private async Task SendMessageAsync(IMessage message)
+    private async Task SendMessageAsync(Frame frame)
     {
-        await _transport.SendFrameAsync(Frame.FromMessage(message));
+        await _transport.SendFrameAsync(frame);
     }
 }

@@ -63,13 +63,15 @@ namespace IXDEFEN.Jobs.Client.Transports
       #region ITransportIdle implementation
 
       /// <summary>
-      /// Disposing the Process object frees the handle only and does not stop the worker program.
+      /// Closing standard input stops the worker program; disposing the Process object frees the handle only.
       /// </summary>
       public void OnEnterIdle()
       {
          _isIdle = true;
          if (_workerProcess is not null)
          {
+            if (!_workerProcess.HasExited)
+               _workerProcess.StandardInput.Close();
             _workerProcess.Dispose();
             _workerProcess = null;
             _workerProcessStarted = false;

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Reflection;
 using IXDEFEN.Jobs.Client;
+using IXDEFEN.Jobs.Client.Transports;
 
 namespace MacDrive
 {
@@ -14,7 +15,7 @@ namespace MacDrive
         {
             string workerFileName = "MacDrive.Worker.exe";
             string directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            return new JobsClient(Path.Combine(directory, workerFileName), null, null);
+            return new JobsClient(new DedicatedProcessTransport(Path.Combine(directory, workerFileName)), null, null);
         }
     }
 }

@@ -2,10 +2,9 @@ using Google.Protobuf;
 using Google.Protobuf.Reflection;
 using Google.Protobuf.WellKnownTypes;
 using IXDEFEN.Jobs.Core;
-using IXDEFEN.Jobs.Core.Transports;
+using IXDEFEN.Jobs.Framework;
 using System;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 
@@ -84,11 +83,9 @@ namespace IXDEFEN.Jobs.Worker.Transports
                     Payload = Any.Pack( payload )
                 };
 
-                // The request is wrapped in a second Any so the receiver can tell it apart from
-                // other frame types by type URL.
-                var frame = Any.Pack( requestMessage ).ToByteArray();
+                var frame = new Frame() { Request = requestMessage };
 
-                this.ReceivedFrame?.Invoke( this, new FrameEventArgs( frame ) );
+                this.ReceivedFrame?.Invoke( this, new FrameEventArgs( frame, 0 ) );
             }
             catch ( Exception ex )
             {
@@ -107,40 +104,20 @@ namespace IXDEFEN.Jobs.Worker.Transports
         protected override void Dispose( bool disposing ) { }
 
 
-        private Any MessageFromFrame( byte[] frame )
-        {
-            // The frame starts with a fixed-size header; its DataSize says how many body bytes
-            // follow, and any trailing bytes are ignored.
-            var frameHeader = FrameHeader.FromBytes( frame );
-            var frameHeaderSize = Unsafe.SizeOf<FrameHeader>();
-            // Throws if DataSize runs past the end of the array.
-            var body = new ReadOnlySpan<byte>( frame, frameHeaderSize, frameHeader.DataSize );
-            var anyMessage = Any.Parser.ParseFrom( body );
-            return anyMessage;
-        }
-
-
         /// <summary>
         /// Sends the frame asynchronously
         /// </summary>
         /// <remarks>The client will call this method from it's send thread and will await it's return before 
         /// calling it a second time.  The transport will NOT be called from more than one thread concurrently,</remarks>
         /// <param name="frame">The data frame</param>
-        public Task SendFrameAsync( byte[] frame )
+        public Task SendFrameAsync( Frame frame, int channel )
         {
-            var message = MessageFromFrame( frame );
-
-            // Worker and job start notices are accepted and print nothing.
-            if ( message.Is( WorkerStartedMessage.Descriptor ) )
+            // Job start notices are accepted and print nothing.
+            if ( frame.JobStarted is { } jobStarted )
             {
             }
-            else if ( message.Is( JobStartedMessage.Descriptor ) )
+            else if ( frame.Result is { } result )
             {
-                var jobStarted = message.Unpack<JobStartedMessage>();
-            }
-            else if ( message.Is( ResultMessage.Descriptor ) )
-            {
-                var result = message.Unpack<ResultMessage>();
                 Console.WriteLine( $"Result: {result.Outcome.OutcomeCase}." );
                 switch ( result.Outcome.OutcomeCase )
                 {
@@ -157,12 +134,11 @@ namespace IXDEFEN.Jobs.Worker.Transports
                 // transport carries exactly one job.
                 this.Stopped?.Invoke( this, EventArgs.Empty );
             }
-            else if ( message.Is( ContinuationRequestMessage.Descriptor ) )
+            else if ( frame.ContinuationRequest is { } continuationRequest )
             {
                 // The console cannot answer questions, so every continuation request is answered
                 // at once with a Canceled outcome for the same request ID.
                 Console.WriteLine( "Continuation: Canceling" );
-                var continuationRequest = message.Unpack<ContinuationRequestMessage>();
 
                 var continuationResponse = new ContinuationResponseMessage()
                 {
@@ -170,19 +146,17 @@ namespace IXDEFEN.Jobs.Worker.Transports
                     Outcome = new Outcome() { Canceled = new Outcome.Types.Canceled() }
                 };
 
-                var responseFrame = Frame.FromMessage( continuationResponse );
+                var responseFrame = new Frame() { ContinuationResponse = continuationResponse };
                 // The reply is fed straight back as an incoming frame from inside the send call.
-                this.ReceivedFrame?.Invoke( this, new FrameEventArgs( responseFrame ) );
+                this.ReceivedFrame?.Invoke( this, new FrameEventArgs( responseFrame, 0 ) );
             }
-            else if ( message.Is( StatusUpdateMessage.Descriptor ) )
+            else if ( frame.Status is { } statusUpdate )
             {
-                var statusUpdate = message.Unpack<StatusUpdateMessage>();
                 Console.WriteLine( "Status Update" );
                 ShowPayload( statusUpdate.Payload );
             }
-            else if ( message.Is( ProgressMessage.Descriptor ) )
+            else if ( frame.Progress is { } progress )
             {
-                var progress = message.Unpack<ProgressMessage>();
                 if ( progress.EstimatedTimeRemaining != null )
                 {
                     // NormalizedPercent is a 0 to 1 fraction; the p format shows 0.25 as 25%.
@@ -197,7 +171,7 @@ namespace IXDEFEN.Jobs.Worker.Transports
             {
                 // Unrecognised message types throw so new protocol messages are not silently
                 // dropped.
-                throw new InvalidOperationException( "Unknown message type: " + message.TypeUrl );
+                throw new InvalidOperationException( "Unknown message type: " + frame.MessageCase );
             }
 
             return Task.CompletedTask;

@@ -9,7 +9,7 @@ namespace IXDEFEN.Jobs.Worker.Transports
     /// <summary>
     /// Stdio transport for testing
     /// </summary>
-    internal class StdioTransport : StreamTransport
+    internal class StdioTransport : StreamTransportBase
     {
         private Stream? _readingStream;
         private Stream? _writingStream;
@@ -21,6 +21,9 @@ namespace IXDEFEN.Jobs.Worker.Transports
         public StdioTransport()
         {
         }
+
+
+        public override void Start() => StartReadLoop();
 
 
         /// <summary>

@@ -45,17 +45,17 @@ public static class IServiceCollectionJobInvokerExtensions
                 // message type at run time.
                 services.AddKeyedSingleton<JobInvoker>(
                     key,
-                    (serviceProvider, key) => new JobInvoker<TPayload>());
+                    (serviceProvider, key) => new JobInvoker<TPayload>(descriptor.ServiceKey));
                 break;
             case ServiceLifetime.Scoped:
                 services.AddKeyedScoped<JobInvoker>(
                     key,
-                    (serviceProvider, key) => new JobInvoker<TPayload>());
+                    (serviceProvider, key) => new JobInvoker<TPayload>(descriptor.ServiceKey));
                 break;
             case ServiceLifetime.Transient:
                 services.AddKeyedTransient<JobInvoker>(
                     key,
-                    (serviceProvider, key) => new JobInvoker<TPayload>());
+                    (serviceProvider, key) => new JobInvoker<TPayload>(descriptor.ServiceKey));
                 break;
         }
 
@@ -149,8 +149,8 @@ public static class IServiceCollectionJobInvokerExtensions
     }
     
     /// <summary>
-    /// Class form. With a null key this is an ordinary unkeyed registration, so only that case is
-    /// found by the invoker's unkeyed lookup.
+    /// Class form. With a null key this is an ordinary unkeyed registration; the invoker looks a
+    /// keyed one up under its key.
     /// </summary>
     private static IServiceCollection AddJobHandler<TPayload, [DynamicallyAccessedMembers(DynamicallyAccessedMemberTypes.PublicConstructors)] TImplementation>(
         this IServiceCollection services,

@@ -1,4 +1,5 @@
 using Google.Protobuf;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace IXDEFEN.Jobs.Worker;
 
@@ -19,6 +20,13 @@ public abstract class JobInvoker
 public class JobInvoker<TPayload> : JobInvoker
     where TPayload : IMessage
 {
+    private readonly object? _serviceKey;
+
+    public JobInvoker(object? serviceKey = null)
+    {
+        _serviceKey = serviceKey;
+    }
+
     public override Task<IMessage> InvokeAsync(IServiceProvider serviceProvider, IMessage message, IJobContext context)
     {
         // Exact match only; a subclass of TPayload is rejected.
@@ -27,8 +35,8 @@ public class JobInvoker<TPayload> : JobInvoker
             throw new InvalidOperationException($"Expected message of type {typeof(TPayload).FullName}, but got {message.GetType().FullName}.");
         }
         
-        // Unkeyed lookup, so handlers registered under a key are not found here.
-        var handler = (IJobHandler<TPayload>)serviceProvider.GetService(typeof(IJobHandler<TPayload>))
+        // A handler registered under a key is looked up under that key.
+        var handler = (_serviceKey == null ? (IJobHandler<TPayload>)serviceProvider.GetService(typeof(IJobHandler<TPayload>)) : serviceProvider.GetKeyedService<IJobHandler<TPayload>>(_serviceKey))
                       ?? throw new InvalidOperationException($"No IJobHandler<{typeof(TPayload).FullName}> registered.");
         
         return handler.HandleAsync((TPayload)message, context);
