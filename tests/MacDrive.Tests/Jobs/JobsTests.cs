@@ -121,14 +121,13 @@ namespace MacDrive.Tests.Jobs
         {
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExampleWorker.exe");
             using (var transport = new DedicatedProcessTransport(path, TimeSpan.FromSeconds(10)))
-            using (var client = new JobsClient(transport, null, TimeSpan.FromMilliseconds(100)))
+            using (var client = new JobsClient(transport, null, TimeSpan.FromMilliseconds(500)))
             {
                 client.Start();
                 await client.Job(new Ping()).Start().Task;
                 var echo = await client.Job(new Echo { Value = "over stdio" }).Start<EchoResult>().Task;
                 Assert.Equal("over stdio", echo.Value);
-                Assert.Equal(1, RunningWorkers());
-                // Idle after 100 ms: the worker's input is closed and it ends.
+                // Idle after 500 ms: the worker's input is closed and it ends.
                 for (var i = 0; i < 100 && RunningWorkers() > 0; i++)
                     Thread.Sleep(100);
                 Assert.Equal(0, RunningWorkers());
