@@ -3,7 +3,7 @@ using IXDEFEN.Jobs.Worker;
 using IXDEFEN.Telemetry;
 
 var telemetryServices = new Microsoft.Extensions.DependencyInjection.ServiceCollection()
-    .AddTelemetryServices(ConnectionStrings.CompleteApplication, connectionString: null);
+    .AddTelemetryServices(ConnectionStrings.MacDrive, stagingDir: null);
 
 var worker = new JobsWorker(args, telemetryServices);
 

@@ -9,7 +9,7 @@ namespace IXDEFEN.Telemetry
         {
             // The service is built on first resolution and then shared by every SendEvent handler
             // for the container's lifetime.
-            return services.AddSingleton<ITelemetryService>((s) => TelemetryService.CreateTelemetryService(connectionString,stagingDir: stagingDir))
+            return services.AddSingleton<ITelemetryService>((s) => TelemetryService.CreateTelemetryService(connectionString,StagingDir: stagingDir))
                 .AddTransientJobHandler<SendEvent,SendEventHandler>();
         }
     }

@@ -13,10 +13,6 @@ namespace IXDEFEN.Telemetry
     {
         public static void Initialize(string appID)
         {
-            // Must run before AppCenter types are used, because their assemblies and the native
-            // sqlite library are embedded.
-            EmbeddedAssemblies.Extract();
-
             InitializeTypes(appID);
         }
 

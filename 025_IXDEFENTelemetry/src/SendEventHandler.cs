@@ -24,9 +24,9 @@ namespace IXDEFEN.Telemetry
             await context.SendStatusUpdateAsync(new StatusUpdate { Status = "Submitting event..." });
             // Properties and measurements go in as callbacks that copy the request maps through
             // Add, so size limits and duplicate checks apply whenever the service runs them.
-            await _telemetryService.SendEventAsync(eventName: request.EventName,
-                                      properties: GetProperties(request.Properties),
-                                      metrics: GetMetrics(request.Measurements));
+            await _telemetryService.SendEventAsync(name: request.EventName,
+                                      propertiesCallback: GetProperties(request.Properties),
+                                      metricsCallback: GetMetrics(request.Measurements));
             return null;
         }
         /// <summary>

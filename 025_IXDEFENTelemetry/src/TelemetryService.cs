@@ -294,7 +294,7 @@ namespace IXDEFEN.Telemetry
 					try
 					{
 						var properties = GetProperties (propertiesCallback);
-						_client.TrackTrace (message, severityLevel, properties);
+						_client.TrackTrace (message, (Microsoft.ApplicationInsights.DataContracts.SeverityLevel)severityLevel, properties);
 					}
 					catch (Exception ex)
 					{

@@ -53,7 +53,7 @@ namespace IXDEFEN.Telemetry.Client
                 message.Properties.Add(@event.Properties);
                 message.Measurements.Add(@event.Metrics);
 
-                await _jobsClient.Job(message).Start();
+                await _jobsClient.Job(message).Start().Task;
             });
         }
 

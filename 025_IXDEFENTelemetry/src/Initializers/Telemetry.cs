@@ -32,7 +32,7 @@ namespace IXDEFEN.Telemetry.Initializers
 			_hardwareInfo = hardwareInfo;
 		}
 
-		public void Initialize(ITelemetry telemetry)
+		public void Initialize(Microsoft.ApplicationInsights.Channel.ITelemetry telemetry)
 		{
 			// Log the language that the user has configured the operating system for.
 			telemetry.Context.GlobalProperties["Language"] = _language;

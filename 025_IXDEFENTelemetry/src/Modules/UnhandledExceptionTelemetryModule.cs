@@ -75,7 +75,7 @@ namespace IXDEFEN.Telemetry.Modules
             // ExceptionObject is not always an Exception, and the cast then yields null.
             var exceptionTelemetry = new ExceptionTelemetry(unhandledExceptionEventArgs.ExceptionObject as Exception)
             {
-                SeverityLevel = SeverityLevel.Critical
+                SeverityLevel = Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Critical
             };
             exceptionTelemetry.Properties.Add("Exception Type", "Unhandled");
             telemetryClient.TrackException(exceptionTelemetry);

@@ -79,7 +79,7 @@ namespace IXDEFEN.Telemetry.Modules
             var telemetryClient = new TelemetryClient(TelemetryConfiguration.Active);
             var exceptionTelemetry = new ExceptionTelemetry(unobservedExceptionEventArgs.Exception)
             {
-                SeverityLevel = SeverityLevel.Critical
+                SeverityLevel = Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Critical
             };
             // The handler never calls SetObserved, so the runtime's escalation policy for the
             // exception stays unchanged.
