@@ -60,7 +60,7 @@ namespace MacDrive.Tests.Jobs
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
 
         /// <summary>Runs a JobsWorker over a loopback socket and hands a started client to the test.</summary>
-        static async Task WithWorker(Action<IServiceCollection> register, Func<JobsClient, Task> test)
+        internal static async Task WithWorker(Action<IServiceCollection> register, Func<JobsClient, Task> test)
         {
             var (clientSide, workerSide) = SocketTransport.Pair();
             var services = new ServiceCollection().AddSingleton<ITransport>(workerSide);
