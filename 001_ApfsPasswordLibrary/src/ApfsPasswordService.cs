@@ -200,8 +200,10 @@ namespace ApfsPasswordLibrary
 			(
 				() =>
 					{
-						PasswordRequestViewModel vm = new PasswordRequestViewModel(volume, _storage, _events);
-						_windowManager.ShowDialogAsync(vm).Wait();
+						using (PasswordRequestViewModel vm = new PasswordRequestViewModel(volume, _storage, _events))
+						{
+							_windowManager.ShowDialogAsync(vm).Wait();
+						}
 					}
 			);
 		}

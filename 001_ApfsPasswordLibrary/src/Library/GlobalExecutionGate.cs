@@ -4,14 +4,15 @@ using System.Threading;
 namespace ApfsPasswordLibrary.Library
 {
 	/// <summary>
-	/// Wraps a named mutex shared across all sessions. Only one process holds it at a time.
+	/// Wraps a named one-slot semaphore shared across all sessions. Only one process holds it at a
+	/// time. Unlike a mutex it may be released by another thread than the one that took it.
 	/// </summary>
 	public class GlobalExecutionGate : IDisposable
 	{
 		const string namePrefix = @"Global\";
 
 		string name;
-		Mutex mutex;
+		Semaphore mutex;
 		bool hasLock;
 
 		public GlobalExecutionGate(string name)
@@ -31,7 +32,7 @@ namespace ApfsPasswordLibrary.Library
 				{
 					if (mutex == null)
 					{
-						mutex = new Mutex(false, name);
+						mutex = new Semaphore(1, 1, name);
 					}
 
 					// With a zero timeout the call returns at once. Errors leave the gate closed.
@@ -51,7 +52,7 @@ namespace ApfsPasswordLibrary.Library
 			{
 				try
 				{
-					mutex.ReleaseMutex();
+					mutex.Release();
 				}
 				finally
 				{

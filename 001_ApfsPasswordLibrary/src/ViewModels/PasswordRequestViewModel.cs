@@ -185,6 +185,7 @@ namespace ApfsPasswordLibrary.ViewModels
 			_storage = storage;
 			_storage.VolumeDeparted += OnVolumeDeparted;
 
+			DisplayTitle = volume.FriendlyName;
 			Prompt = string.Format(_promptTemplate, volume.FriendlyName);
 
 			if (ApfsVolume.IsVolumeAPFS(volume))
