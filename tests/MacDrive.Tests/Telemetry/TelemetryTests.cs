@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Google.Protobuf;
 using IXDEFEN.Jobs.Client;
 using IXDEFEN.Jobs.Worker;
 using IXDEFEN.Telemetry;
@@ -61,6 +63,32 @@ namespace MacDrive.Tests.Telemetry
             Assert.Contains("\"name\":\"Mounted\"", received.Result);
             Assert.Contains("\"FileSystem\":\"APFS\"", received.Result);
             Assert.Contains("\"Volumes\":2", received.Result);
+        }
+
+        [Fact]
+        public async Task LicenceFactsGoWithEventsWhileTheSwitchIsOn()
+        {
+            var record = Path.GetTempFileName();
+            File.WriteAllLines(record, new[] { "HasBeenActivated=true", "LicenseExpirationDate=2020-01-01T00:00:00Z" });
+            var sent = new List<SendEvent>();
+            await JobsTests.WithWorker(s => s.AddSingletonJobHandler<SendEvent>((e, c) => { sent.Add(e); return Task.FromResult<IMessage>(null); }), async client =>
+            {
+                var telemetry = (ClientTelemetry)new TelemetryLibrary.TelemetryService(client, new IXDEFEN.Licenses.License(record));
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXDEFEN\MacDrive\12\Telemetry"))
+                {
+                    var was = key.GetValue("IsEnabled");
+                    key.SetValue("IsEnabled", 1);
+                    await telemetry.SendEventAsync("On", e => e.AddMetric("Volumes", 2));
+                    key.SetValue("IsEnabled", 0);
+                    await telemetry.SendEventAsync("Off");
+                    if (was == null) key.DeleteValue("IsEnabled"); else key.SetValue("IsEnabled", was);
+                }
+            });
+            File.Delete(record);
+            Assert.Equal("On", Assert.Single(sent).EventName);
+            Assert.Equal("Expired", sent[0].Properties["License: State"]);
+            Assert.True(double.Parse(sent[0].Properties["License: Days after license expiration"]) > 300);
+            Assert.Equal(2, sent[0].Measurements["Volumes"]);
         }
 
         [Fact]
