@@ -63,7 +63,9 @@ namespace IXDEFEN.Jobs.Client.Transports
       #region ITransportIdle implementation
 
       /// <summary>
-      /// Closing standard input stops the worker program; disposing the Process object frees the handle only.
+      /// Closing standard input stops the worker program, as in Dispose; disposing the Process
+      /// object frees the handle only. Waiting for the exit keeps the old worker's end of stream
+      /// from being taken for a stop of the next one.
       /// </summary>
       public void OnEnterIdle()
       {
@@ -71,7 +73,10 @@ namespace IXDEFEN.Jobs.Client.Transports
          if (_workerProcess is not null)
          {
             if (!_workerProcess.HasExited)
+            {
                _workerProcess.StandardInput.Close();
+               WaitForWorkerExit(_workerShutdownTimeout);
+            }
             _workerProcess.Dispose();
             _workerProcess = null;
             _workerProcessStarted = false;

@@ -117,7 +117,7 @@ namespace MacDrive.Tests.Jobs
         }
 
         [Fact]
-        public async Task DedicatedProcessWorkerAnswersAndStopsWhenIdle()
+        public async Task DedicatedProcessWorkerAnswersStopsWhenIdleAndStartsAgain()
         {
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExampleWorker.exe");
             using (var transport = new DedicatedProcessTransport(path, TimeSpan.FromSeconds(10)))
@@ -131,6 +131,7 @@ namespace MacDrive.Tests.Jobs
                 for (var i = 0; i < 100 && RunningWorkers() > 0; i++)
                     Thread.Sleep(100);
                 Assert.Equal(0, RunningWorkers());
+                await client.Job(new Ping()).Start().Task;
             }
         }
 
