@@ -1,5 +1,6 @@
 using System;
 using IXDEFEN.RocketApp;
+using IXDEFEN.Telemetry;
 using Xunit;
 
 namespace MacDrive.Tests.RocketApp
@@ -19,6 +20,15 @@ namespace MacDrive.Tests.RocketApp
             Assert.Equal(new[] { "-f", "a", "file.txt", "-f", "b" }, args.Unnamed);
             Assert.Equal(42, args.Parameter("count", 42));
             Assert.Throws<ArgumentException>(() => new CommandLineArgs(new[] { "/testculture" }).Parameter("testculture", null));
+        }
+
+        [Fact]
+        public void CrashReportingInstanceIsStartedWithItsExactSwitch()
+        {
+            // The crash-reporting start cancels the normal app start only for the instance the
+            // crash reporter launches.
+            Assert.True(CrashReporter.IsAppCrashReportingInstance(new[] { "/lang", "de", "/telemetry:crashreporter" }));
+            Assert.False(CrashReporter.IsAppCrashReportingInstance(new[] { "/lang", "de" }));
         }
     }
 }
