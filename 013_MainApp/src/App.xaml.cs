@@ -38,7 +38,7 @@ namespace MainApp
                 .CongigureSingletonApp(SingletonAppScope.CurrentUser)
                 .CongigureCrashReporting(CrashReportingAppSecret)
                 .ConfigureCultureOverrideFromCommandLine()
-                .ConfigureCorruptUserSettingsRepair(Properties.Settings.Default)
+                .ConfigureCorruptUserSettingsRepair(MainApp.Properties.Settings.Default)
                 .ConfigureMvvmAssemblies(assemblies => assemblies
                     .Add(typeof(ApfsPasswordService).Assembly)
                     .Add(typeof(LicenseWizard).Assembly)

@@ -1,6 +1,6 @@
 namespace MacDrive
 {
-    internal static class MacDriveMsiPackage
+    public static class MacDriveMsiPackage
     {
         /// <summary>
         /// Windows Installer matches upgrades by this code, so it must stay fixed across releases.

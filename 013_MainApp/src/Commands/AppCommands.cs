@@ -7,7 +7,7 @@ using Caliburn.Micro;
 using MainApp.Commands.App;
 using MainApp.Library;
 
-using IXDEFEN.RocketUI.Commands;
+using IXDEFEN.RocketApp.Commands;
 using IXDEFEN.Telemetry.Client;
 
 namespace MainApp.Commands

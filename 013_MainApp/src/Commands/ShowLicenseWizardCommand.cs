@@ -1,7 +1,7 @@
 using System;
 
 using IXDEFEN.RocketApp;
-using IXDEFEN.RocketUI.Commands;
+using IXDEFEN.RocketApp.Commands;
 
 namespace MainApp.Commands
 {

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace MacDrive.Tests.Licenses
 {
+    [Collection("LicenseRecord")]
     public class LicenseTests : IDisposable
     {
         readonly string _defaultPath = LicenseProvider.RecordPath;

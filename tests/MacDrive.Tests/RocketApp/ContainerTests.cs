@@ -19,6 +19,7 @@ namespace MacDrive.Tests.RocketApp
 
     public class Refreshed { }
 
+    [Collection("IoC")]
     public class ContainerTests : IHandle<Refreshed>
     {
         int _refreshes;

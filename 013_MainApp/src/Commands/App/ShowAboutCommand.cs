@@ -4,7 +4,7 @@ using System.Windows;
 using MainApp.Properties;
 
 using IXDEFEN.Dialogs;
-using IXDEFEN.RocketUI.Commands;
+using IXDEFEN.RocketApp.Commands;
 using IXDEFEN.Licenses;
 using IXDEFEN.Telemetry.Client;
 using Caliburn.Micro;
@@ -13,7 +13,7 @@ using MainApp.Library;
 
 namespace MainApp.Commands.App
 {
-    class ShowAboutCommand : CommandBase
+    class ShowAboutCommand : CommandBase<object>
     {
         public override bool CanExecute(object parameter)
         {

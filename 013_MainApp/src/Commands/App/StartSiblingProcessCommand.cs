@@ -5,7 +5,7 @@ using System.Reflection;
 
 using Caliburn.Micro;
 
-using IXDEFEN.RocketUI.Commands;
+using IXDEFEN.RocketApp.Commands;
 using IXDEFEN.Telemetry.Client;
 
 namespace MainApp.Commands.App
@@ -14,7 +14,7 @@ namespace MainApp.Commands.App
     /// Launches an executable that sits next to this assembly. Telemetry is sent before the
     /// attempt, so it is recorded even when the launch fails.
     /// </summary>
-    class StartSiblingProcessCommand : CommandBase
+    class StartSiblingProcessCommand : CommandBase<object>
     {
         readonly string _processName;
         readonly string _telemetryName;
