@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using IXDEFEN.Core;
 using IXDEFEN.Licenses;
 using IXDEFEN.NativeIO;
+using IXDEFEN.Threading;
 
 namespace MacDriveService.Library
 {

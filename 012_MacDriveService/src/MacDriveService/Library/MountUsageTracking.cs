@@ -55,16 +55,19 @@ namespace MacDriveService.Library
                 {
                     MacVolume.FromVolumeInfo(volume);
                     // The activated and trial flags can only be true for a Valid license. Size is
-                    // sent rounded to approximate GB.
+                    // sent rounded to approximate GB. Without a license no license facts are sent.
                     _telemetry.SendEventAsync("Volume mounted", @event =>
                     {
                         @event.AddProperty("Volume: Format", volume.FileSystemName)
-                            .AddProperty("Volume: Approximate size", ValueHelper.ApproximateSizeInGB(volume.TotalCapacity))
-                            .AddProperty("License: State", _license.State.ToString())
-                            .AddProperty("License: Is activated",
-                                _license.State == LicenseState.Valid && _license.HasBeenActivated)
-                            .AddProperty("License: Is trial",
-                                _license.State == LicenseState.Valid && _license.TrialExpirationDate.HasValue);
+                            .AddProperty("Volume: Approximate size", ValueHelper.ApproximateSizeInGB(volume.TotalCapacity));
+                        if (_license != null)
+                        {
+                            @event.AddProperty("License: State", _license.State.ToString())
+                                .AddProperty("License: Is activated",
+                                    _license.State == LicenseState.Valid && _license.HasBeenActivated)
+                                .AddProperty("License: Is trial",
+                                    _license.State == LicenseState.Valid && _license.TrialExpirationDate.HasValue);
+                        }
                     });
                 }
             });

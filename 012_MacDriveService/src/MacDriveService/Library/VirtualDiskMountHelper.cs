@@ -32,21 +32,16 @@ namespace MacDriveService.Library
         /// </summary>
         public void Start()
         {
+            _storageProvider.Start();
             foreach (IDisk disk in _storageProvider.Disks)
             {
                 OnDiskArrived(disk);
             }
         }
 
-        public static bool IsSoftRAIDVirtualDisk(IDevice device)
-        {
-            // Case-sensitive substring match against any hardware ID.
-            return device.HardwareIDs.Any(hwid => hwid.Contains("SoftRAID"));
-        }
-
         public static bool IsSoftRAIDVirtualDisk(IDisk disk)
         {
-            return IsSoftRAIDVirtualDisk(disk.DiskInterface.Device);
+            return disk.DiskInterface.Device.IsSoftRAIDVirtualDisk();
         }
 
         private void OnDiskArrived(object sender, DiskEventArgs e)
@@ -67,12 +62,12 @@ namespace MacDriveService.Library
             {
                 if (!disk.IsOnline)
                 {
-                    disk.IsOnline = true;
+                    disk.SetOnlineAsync(true);
                 }
 
                 if (disk.IsReadOnly)
                 {
-                    disk.IsReadOnly = false;
+                    disk.SetReadOnlyAsync(false);
                 }
             }
             catch
