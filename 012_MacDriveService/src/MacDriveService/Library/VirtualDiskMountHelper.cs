@@ -1,5 +1,7 @@
 using System;
-using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Threading;
 using IXDEFEN.Core;
 using IXDEFEN.Devices;
 using IXDEFEN.Storage;
@@ -16,7 +18,16 @@ namespace MacDriveService.Library
 
         public VirtualDiskMountHelper()
         {
-            _storageProvider = new StorageProvider();
+            // The provider raises its events through the dispatcher of the thread that builds it. A
+            // service thread never runs one, so the provider is built on a thread that does.
+            var provider = new TaskCompletionSource<IStorageProvider>();
+            new Thread(() =>
+            {
+                try { provider.SetResult(new StorageProvider()); }
+                catch (Exception exception) { provider.SetException(exception); }
+                Dispatcher.Run();
+            }) { IsBackground = true }.Start();
+            _storageProvider = provider.Task.Result;
             _storageProvider.DiskArrived += OnDiskArrived;
         }
 
