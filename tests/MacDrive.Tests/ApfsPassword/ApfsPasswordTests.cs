@@ -76,6 +76,22 @@ namespace MacDrive.Tests.ApfsPassword
         }
     }
 
+    public class GateTests
+    {
+        [Fact]
+        public void OneProcessHoldsTheGateAndAnotherThreadMayOpenIt()
+        {
+            var name = "test-" + Guid.NewGuid();
+            var holder = new GlobalExecutionGate(name);
+            var other = new GlobalExecutionGate(name);
+            System.Threading.Tasks.Task.Run(() => Assert.True(holder.LockGate())).Wait();
+            Assert.False(other.LockGate());
+            holder.Dispose();
+            Assert.True(other.LockGate());
+            other.Dispose();
+        }
+    }
+
     /// <summary>Points the kernel32 stand-in at one log file for the test run.</summary>
     static class DriverLog
     {
