@@ -11,6 +11,7 @@ using IXDEFEN.Telemetry.Messages;
 using Licenses;
 using MacDrive.Tests.ApfsPassword;
 using MacDriveService.Library;
+using Microsoft.Win32;
 using Xunit;
 
 namespace MacDrive.Tests.Service
@@ -33,29 +34,39 @@ namespace MacDrive.Tests.Service
             Directory.Delete(_folder, true);
         }
 
-        [Fact]
-        public async Task ALicenceChangeReachesTheThreeDrivers()
+        [Theory, InlineData(false), InlineData(true)]
+        public async Task ALicenceChangeReachesTheDriversButTheRaidDriverNotBesideSoftRaid(bool softRaid)
         {
             var log = DriverLog.Use();
-            using (var service = new LicenseService())
+            var softRaidKey = @"SYSTEM\CurrentControlSet\Services\SoftRAID";
+            if (softRaid) Registry.LocalMachine.CreateSubKey(softRaidKey).Dispose();
+            try
             {
-                var trialEnd = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-                File.WriteAllLines(LicenseProvider.RecordPath, new[] { "TrialExpirationDate=" + trialEnd.ToString("o") });
-                await service.License.RefreshAsync();
-
-                // LICENSE_INFORMATION: property key, EXPIRED, reserved, 4 bytes of alignment, the trial's end as a file time.
-                string information = Hex(Guid.Parse("5CA19593-0EF3-4095-83E1-31CFE937BABB").ToByteArray()) + "00000000" + "02000000" + "00000000";
-                string expiry = Hex(BitConverter.GetBytes(trialEnd.ToFileTime()));
-                foreach (var driver in new[] { @"\\.\MacDrive ", @"\\.\MacDriveApfsDriver ", @"\\.\MacDriveRAIDBusDriver " })
+                using (var service = new LicenseService())
                 {
-                    string head = driver + "0x00222118 " + information;
-                    bool Received() => File.Exists(log) && File.ReadAllLines(log).Any(line => line.StartsWith(head) && line.Substring(head.Length + 8, 16) == expiry);
-                    for (int i = 0; i < 100 && !Received(); i++)
+                    var trialEnd = new DateTime(2020, 1, 2, 3, 4, softRaid ? 6 : 5, DateTimeKind.Utc);
+                    File.WriteAllLines(LicenseProvider.RecordPath, new[] { "TrialExpirationDate=" + trialEnd.ToString("o") });
+                    await service.License.RefreshAsync();
+
+                    // LICENSE_INFORMATION: property key, EXPIRED, reserved, 4 bytes of alignment, the trial's end as a file time.
+                    string information = Hex(Guid.Parse("5CA19593-0EF3-4095-83E1-31CFE937BABB").ToByteArray()) + "00000000" + "02000000" + "00000000";
+                    string expiry = Hex(BitConverter.GetBytes(trialEnd.ToFileTime()));
+                    bool Received(string driver) => File.Exists(log) && File.ReadAllLines(log).Any(line =>
+                        line.StartsWith(driver + " 0x00222118 " + information) && line.Substring(driver.Length + 12 + information.Length + 8, 16) == expiry);
+                    // The RAID driver is told last, after the other two.
+                    for (int i = 0; i < 100 && !Received(softRaid ? @"\\.\MacDriveApfsDriver" : @"\\.\MacDriveRAIDBusDriver"); i++)
                     {
                         Thread.Sleep(50);
                     }
-                    Assert.True(Received(), driver);
+                    Thread.Sleep(softRaid ? 200 : 0);
+                    Assert.True(Received(@"\\.\MacDrive"));
+                    Assert.True(Received(@"\\.\MacDriveApfsDriver"));
+                    Assert.Equal(!softRaid, Received(@"\\.\MacDriveRAIDBusDriver"));
                 }
+            }
+            finally
+            {
+                if (softRaid) Registry.LocalMachine.DeleteSubKeyTree(softRaidKey);
             }
         }
 
