@@ -70,6 +70,27 @@ namespace MacDrive.Tests.Service
             }
         }
 
+        [Fact]
+        public async Task ALicenceWithNoDatesReachesTheDriversAsUnknownWithNoExpiry()
+        {
+            var log = DriverLog.Use();
+            using (var service = new LicenseService())
+            {
+                File.WriteAllLines(LicenseProvider.RecordPath, new[] { "HasBeenActivated=true" });
+                await service.License.RefreshAsync();
+
+                // LICENSE_INFORMATION: property key, UNKNOWN, reserved, 4 bytes of alignment, expiry 0.
+                string information = Hex(Guid.Parse("5CA19593-0EF3-4095-83E1-31CFE937BABB").ToByteArray()) + "00000000" + "00000000" + "00000000";
+                bool Received() => File.Exists(log) && File.ReadAllLines(log).Any(line =>
+                    line.StartsWith(@"\\.\MacDrive 0x00222118 " + information) && line.Substring(12 + 12 + information.Length + 8, 16) == "0000000000000000");
+                for (int i = 0; i < 100 && !Received(); i++)
+                {
+                    Thread.Sleep(50);
+                }
+                Assert.True(Received());
+            }
+        }
+
         static string Hex(byte[] bytes) => BitConverter.ToString(bytes).Replace("-", "");
     }
 
