@@ -26,11 +26,38 @@ namespace IXDEFEN.Licenses
         private bool _subscriptionWillRenewAutomatically;
         private string _serialNumber;
         private string _activeFeatures;
+        private readonly FileSystemWatcher _recordWatcher;
+        private readonly object _readLock = new object();
 
+        /// <summary>
+        /// The record is watched, so a refresh through another instance, or any rewrite of the
+        /// record, reaches this one too.
+        /// </summary>
         public License(string path)
         {
             Path = path;
             Read();
+
+            var folder = System.IO.Path.GetDirectoryName(path);
+            Directory.CreateDirectory(folder);
+            _recordWatcher = new FileSystemWatcher(folder, System.IO.Path.GetFileName(path));
+            _recordWatcher.Changed += OnRecordChanged;
+            _recordWatcher.Created += OnRecordChanged;
+            _recordWatcher.Deleted += OnRecordChanged;
+            _recordWatcher.Renamed += OnRecordChanged;
+            _recordWatcher.EnableRaisingEvents = true;
+        }
+
+        private void OnRecordChanged(object sender, FileSystemEventArgs e)
+        {
+            // A record caught half written is read again on its next change.
+            try
+            {
+                Read();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public string Path { get; }
@@ -74,29 +101,33 @@ namespace IXDEFEN.Licenses
 
         public void Dispose()
         {
+            _recordWatcher.Dispose();
         }
 
         private void Read()
         {
-            var values = File.Exists(Path)
-                ? File.ReadAllLines(Path).Where(line => line.Trim().Length > 0).Select(line => line.Split(new[] { '=' }, 2)).ToDictionary(pair => pair[0].Trim(), pair => pair[1].Trim())
-                : new System.Collections.Generic.Dictionary<string, string>();
-            string Value(string name) => values.TryGetValue(name, out var value) && value.Length > 0 ? value : null;
-            DateTime? Date(string name) => Value(name) is string value ? DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) : (DateTime?)null;
+            lock (_readLock)
+            {
+                var values = File.Exists(Path)
+                    ? File.ReadAllLines(Path).Where(line => line.Trim().Length > 0).Select(line => line.Split(new[] { '=' }, 2)).ToDictionary(pair => pair[0].Trim(), pair => pair[1].Trim())
+                    : new System.Collections.Generic.Dictionary<string, string>();
+                string Value(string name) => values.TryGetValue(name, out var value) && value.Length > 0 ? value : null;
+                DateTime? Date(string name) => Value(name) is string value ? DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) : (DateTime?)null;
 
-            SerialNumber = Value(nameof(SerialNumber));
-            TrialExpirationDate = Date(nameof(TrialExpirationDate));
-            LicenseExpirationDate = Date(nameof(LicenseExpirationDate));
-            LicenseExpirationGraceDate = Date(nameof(LicenseExpirationGraceDate));
-            SupportExpirationDate = Date(nameof(SupportExpirationDate));
-            PrereleaseExpirationDate = Date(nameof(PrereleaseExpirationDate));
-            HasBeenActivated = bool.Parse(Value(nameof(HasBeenActivated)) ?? "false");
-            SubscriptionWillRenewAutomatically = bool.Parse(Value(nameof(SubscriptionWillRenewAutomatically)) ?? "false");
-            ActiveFeatures = Value(nameof(ActiveFeatures));
+                SerialNumber = Value(nameof(SerialNumber));
+                TrialExpirationDate = Date(nameof(TrialExpirationDate));
+                LicenseExpirationDate = Date(nameof(LicenseExpirationDate));
+                LicenseExpirationGraceDate = Date(nameof(LicenseExpirationGraceDate));
+                SupportExpirationDate = Date(nameof(SupportExpirationDate));
+                PrereleaseExpirationDate = Date(nameof(PrereleaseExpirationDate));
+                HasBeenActivated = bool.Parse(Value(nameof(HasBeenActivated)) ?? "false");
+                SubscriptionWillRenewAutomatically = bool.Parse(Value(nameof(SubscriptionWillRenewAutomatically)) ?? "false");
+                ActiveFeatures = Value(nameof(ActiveFeatures));
 
-            // A licence ends at its grace date when it has one.
-            bool expired = new[] { TrialExpirationDate, LicenseExpirationGraceDate ?? LicenseExpirationDate }.Any(date => date <= DateTime.UtcNow);
-            State = _serverState ?? (expired ? LicenseState.Expired : LicenseState.Inactive);
+                // A licence ends at its grace date when it has one.
+                bool expired = new[] { TrialExpirationDate, LicenseExpirationGraceDate ?? LicenseExpirationDate }.Any(date => date <= DateTime.UtcNow);
+                State = _serverState ?? (expired ? LicenseState.Expired : LicenseState.Inactive);
+            }
         }
     }
 }

@@ -39,15 +39,27 @@ namespace MacDrive.Tests.Licenses
                 Assert.Null(license.SerialNumber);
                 Assert.False(license.HasBeenActivated);
 
-                Record("SerialNumber=AAAAA-BBBBB-CCCCC-DDDDD", "HasBeenActivated=true", "LicenseExpirationDate=2020-01-02T03:04:05Z");
                 var changed = new List<string>();
                 license.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                Record("SerialNumber=AAAAA-BBBBB-CCCCC-DDDDD", "HasBeenActivated=true", "LicenseExpirationDate=2020-01-02T03:04:05Z");
                 await license.RefreshAsync();
 
                 Assert.Equal(new[] { "SerialNumber", "LicenseExpirationDate", "HasBeenActivated", "State" }, changed);
                 Assert.Equal(LicenseState.Expired, license.State);
                 Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), license.LicenseExpirationDate);
                 Assert.Equal(DateTimeKind.Utc, license.LicenseExpirationDate.Value.Kind);
+            }
+        }
+
+        [Fact]
+        public async Task ARewrittenRecordReachesAnOpenLicenceWithoutARefresh()
+        {
+            using (ILicense license = LicenseProvider.Open())
+            {
+                var expired = new TaskCompletionSource<bool>();
+                license.PropertyChanged += (s, e) => { if (license.State == LicenseState.Expired) expired.TrySetResult(true); };
+                Record("TrialExpirationDate=2020-01-01T00:00:00Z");
+                Assert.Same(expired.Task, await Task.WhenAny(expired.Task, Task.Delay(TimeSpan.FromSeconds(20))));
             }
         }
 
