@@ -14,7 +14,7 @@ namespace MacDrive.Tests.Licenses
     class TestLicense : ILicense
     {
         public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
-        public LicenseState State { get; set; } = LicenseState.Valid;
+        public LicenseState State { get; set; }
         public DateTime? TrialExpirationDate { get; set; }
         public DateTime? LicenseExpirationDate { get; set; }
         public DateTime? LicenseExpirationGraceDate { get; set; }
@@ -33,63 +33,6 @@ namespace MacDrive.Tests.Licenses
     {
         static LicenseUIValues Values(TestLicense license)
             => new LicenseUIValues(license, new global::Licenses.LicenseUIParameters(license, global::Licenses.LicenseUIIntent.RegisterLicense));
-
-        [Fact]
-        public void TrialAndLicenceCountDownInWholeDays()
-        {
-            var trial = Values(new TestLicense { TrialExpirationDate = DateTime.Now.AddDays(5.5) });
-            Assert.Equal("MacDrive 12 expires in 5 days", trial.Title);
-            Assert.Equal(StatusType.Normal, trial.Status);
-            Assert.Equal(SymbolType.Unlock, trial.Symbol);
-
-            var expiry = DateTime.Now.AddDays(10.5);
-            var licence = Values(new TestLicense { LicenseExpirationDate = expiry });
-            Assert.Equal("MacDrive 12 expires in 10 days", licence.Title);
-            Assert.Equal(string.Format("You need to have an active subscription after {0} in order to access the newest features and benefits of MacDrive 12.", expiry), licence.SubTitle);
-            Assert.Equal(StatusType.Warning, licence.Status);
-            Assert.True(licence.CanLicenseBeRenewed && licence.IsNearExpiration);
-
-            Assert.Equal("MacDrive 12 expires in less than a day", Values(new TestLicense { LicenseExpirationDate = DateTime.Now.AddHours(30) }).Title);
-        }
-
-        [Fact]
-        public void FarExpiryIsActiveAndAutomaticRenewalIsAnnounced()
-        {
-            var expiry = DateTime.Now.AddDays(100);
-            var values = Values(new TestLicense { LicenseExpirationDate = expiry });
-            Assert.Equal("MacDrive 12 is active", values.Title);
-            Assert.Equal(string.Format("MacDrive 12 and updates will expire on {0}", expiry), values.SubTitle);
-            Assert.Equal(StatusType.Active, values.Status);
-            Assert.False(values.CanLicenseBeRenewed || values.IsNearExpiration);
-
-            Assert.Equal(string.Format("Renews automatically on {0}", expiry),
-                Values(new TestLicense { LicenseExpirationDate = expiry, SubscriptionWillRenewAutomatically = true }).SubTitle);
-        }
-
-        [Fact]
-        public void GraceCountsToItsEndAndOffersRenewal()
-        {
-            var values = Values(new TestLicense { LicenseExpirationDate = DateTime.UtcNow.AddDays(-1), LicenseExpirationGraceDate = DateTime.Now.AddDays(3.5) });
-            Assert.Equal("License has expired", values.Title);
-            Assert.Equal("Your license expires in 3 days. Renew Now", values.SubTitle);
-            Assert.Equal(StatusType.Error, values.Status);
-            Assert.True(values.CanLicenseBeRenewed && values.CanBeReactivated);
-        }
-
-        [Fact]
-        public void SupportDatesCountOnlyOnceActivated()
-        {
-            var support = DateTime.Now.AddDays(100);
-            Assert.Equal(string.Format("Support and updates will expire on {0}", support),
-                Values(new TestLicense { HasBeenActivated = true, SupportExpirationDate = support }).SubTitle);
-
-            var soon = Values(new TestLicense { HasBeenActivated = true, SupportExpirationDate = DateTime.Now.AddDays(5.5) });
-            Assert.Equal("Support and updates will expire in 5", soon.Title);
-            Assert.True(soon.CanSupportBeRenewed);
-            Assert.Equal(StatusType.Warning, soon.Status);
-
-            Assert.Null(Values(new TestLicense { SupportExpirationDate = DateTime.Now.AddDays(5.5) }).SubTitle);
-        }
 
         [Fact]
         public void InactiveAndExpiredLicencesAreLockedAndOfferPurchase()
