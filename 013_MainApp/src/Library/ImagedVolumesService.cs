@@ -27,9 +27,27 @@ namespace MainApp.Library
 		}
 
 		/// <summary>
-		/// Machine-wide name, so every process using this name contends for the same mutex.
+		/// Machine-wide name, so every process using this name contends for the same mutex. It is
+		/// waited for, and released when the returned hold is disposed on the same thread.
 		/// </summary>
-		private IDisposable AcquireMutex() => new Mutex(true, "Global\\macdrive.dmgmounter.mount");
+		private IDisposable AcquireMutex() => new MutexHold(new Mutex(false, "Global\\macdrive.dmgmounter.mount"));
+
+		private sealed class MutexHold : IDisposable
+		{
+			private readonly Mutex _mutex;
+
+			public MutexHold(Mutex mutex)
+			{
+				_mutex = mutex;
+				_mutex.WaitOne();
+			}
+
+			public void Dispose()
+			{
+				_mutex.ReleaseMutex();
+				_mutex.Dispose();
+			}
+		}
 
 		public void Start()
 		{

@@ -125,7 +125,7 @@ namespace MainApp.ViewModels
         /// <summary>
         /// The file system name must match one of these exactly, including case.
         /// </summary>
-        public bool IsHfsVariant => new[] { "HFS", "HFS+", "HFSJ", "HFSX" }.Contains(_volume.FileSystemName);
+        public bool IsHfsVariant => new[] { "HFS", "HFS+", "HFSJ", "HFSX", "HFSXJ" }.Contains(_volume.FileSystemName);
 
         /// <summary>
         /// Repair is offered only for the HFS family, and never for mounted disk images.

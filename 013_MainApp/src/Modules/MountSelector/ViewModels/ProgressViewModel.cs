@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using IXDEFEN.NativeIO;
 using MainApp.Library;
 using MainApp.Properties;
 using IXDEFEN.Wizards;
@@ -51,10 +52,10 @@ namespace MainApp.Modules.MountSelector.ViewModels
 				process.WaitForExit();
 
 				var exitCode = process.ExitCode;
-				// A nonzero exit code is read as an HRESULT and thrown, so the continuation sees a
-				// faulted task and shows the error page.
+				// A nonzero exit code is read as an HRESULT, a positive one as a Win32 error code, and
+				// thrown, so the continuation sees a faulted task and shows the error page.
 				if (exitCode != 0)
-					throw Marshal.GetExceptionForHR(exitCode);
+					throw Marshal.GetExceptionForHR(exitCode) ?? Marshal.GetExceptionForHR(HRESULT.FromWin32((ERROR)exitCode).Value);
 			}).ContinueWith(t => {
 				if (t.IsFaulted)
 				{
