@@ -95,19 +95,16 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
     {
         if (message.Request is { } requestMessage)
         {
-
             // Not awaited, so several requests can run at once; HandleAsync reports failures
             // itself.
             _ = HandleAsync(requestMessage);                
         }
         else if (message.Cancel is { } cancelRequestMessage)
         {
-
             Handle(cancelRequestMessage);
         }
         else if (message.ContinuationResponse is { } continuationResponseMessage)
         {
-
             Handle(continuationResponseMessage);
         }
         else
