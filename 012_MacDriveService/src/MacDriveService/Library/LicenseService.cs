@@ -102,32 +102,30 @@ namespace MacDriveService.Library
         private void SendLicenseToDrivers()
         {
             ILicense license = global::Licenses.LicenseProvider.Open();
+            // ContinueWith runs whether the refresh succeeded or failed, so the drivers get
+            // whatever state the license then holds.
+            license.RefreshAsync().ContinueWith((Task t) =>
             {
-                // ContinueWith runs whether the refresh succeeded or failed, so the drivers get
-                // whatever state the license then holds.
-                license.RefreshAsync().ContinueWith((Task t) =>
+                LICENSE_INFORMATION licenseInformation = GenerateLicenseInformation(license);
+                using (NativeFile genericDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_GENERIC, DeviceAccess))
                 {
-                    LICENSE_INFORMATION licenseInformation = GenerateLicenseInformation(license);
-                    using (NativeFile genericDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_GENERIC, DeviceAccess))
-                    {
-                        genericDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
-                    }
+                    genericDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
+                }
 
-                    using (NativeFile apfsDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_APFS, DeviceAccess))
-                    {
-                        apfsDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
-                    }
+                using (NativeFile apfsDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_APFS, DeviceAccess))
+                {
+                    apfsDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
+                }
 
-                    // The RAID driver is only updated when neither SoftRAID service key exists.
-                    if (!IsSoftRAIDDriverInstalled())
+                // The RAID driver is only updated when neither SoftRAID service key exists.
+                if (!IsSoftRAIDDriverInstalled())
+                {
+                    using (NativeFile raidDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_RAID, DeviceAccess))
                     {
-                        using (NativeFile raidDriver = NativeFile.OpenDevice(MACDRIVE_FILE_SYSTEM_PATH_RAID, DeviceAccess))
-                        {
-                            raidDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
-                        }
+                        raidDriver.DeviceIoControl(IOCTL.MACDRIVE_IOCTL_SET_DRIVER_PROPERTY, licenseInformation);
                     }
-                }).ContinueWith((Task t) => license.Dispose());
-            }
+                }
+            }).ContinueWith((Task t) => license.Dispose());
         }
 
         private LICENSE_INFORMATION GenerateLicenseInformation(ILicense license)
