@@ -91,7 +91,8 @@ namespace IXDEFEN.Devices
                 return true;
             }
 
-            if (result == CR.NO_SUCH_VALUE)
+            // A device or interface that does not exist has no value either.
+            if (result == CR.NO_SUCH_VALUE || result == CR.NO_SUCH_DEVNODE || result == CR.NO_SUCH_DEVICE_INTERFACE)
             {
                 value = null;
                 return false;

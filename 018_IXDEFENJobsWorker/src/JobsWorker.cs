@@ -9,8 +9,7 @@ namespace IXDEFEN.Jobs.Worker;
 using System.Diagnostics;
 
 /// <summary>
-/// Hosts the pipeline; Run blocks the calling thread until the transport or a StopWorkerMessage
-/// stops the pipeline.
+/// Hosts the pipeline; Run blocks the calling thread until the transport stops the pipeline.
 /// </summary>
 public class JobsWorker : Disposable
 {

@@ -38,20 +38,10 @@ namespace Microsoft.AppCenter.Crashes
 	public delegate void SentErrorReportEventHandler(object sender, SentErrorReportEventArgs e);
 	public delegate void FailedToSendErrorReportEventHandler(object sender, FailedToSendErrorReportEventArgs e);
 
-	public enum UserConfirmation { DontSend, Send, AlwaysSend }
+	public enum UserConfirmation { Send }
 
 	public class ErrorReport
 	{
-		internal ErrorReport(string path)
-		{
-			Id = Path.GetFileNameWithoutExtension(path);
-			AppErrorTime = File.GetLastWriteTimeUtc(path);
-			StackTrace = File.ReadAllText(path);
-		}
-
-		public string Id { get; }
-		public DateTimeOffset AppErrorTime { get; }
-		public string StackTrace { get; }
 	}
 
 	public class ErrorAttachmentLog
@@ -60,17 +50,14 @@ namespace Microsoft.AppCenter.Crashes
 
 	public class SendingErrorReportEventArgs : EventArgs
 	{
-		public ErrorReport Report { get; internal set; }
 	}
 
 	public class SentErrorReportEventArgs : EventArgs
 	{
-		public ErrorReport Report { get; internal set; }
 	}
 
 	public class FailedToSendErrorReportEventArgs : EventArgs
 	{
-		public ErrorReport Report { get; internal set; }
 		public object Exception { get; internal set; }
 	}
 
@@ -103,7 +90,7 @@ namespace Microsoft.AppCenter.Crashes
 		{
 			if (!Directory.Exists(Folder))
 				return;
-			var reports = Directory.GetFiles(Folder, "*.txt").Select(path => new ErrorReport(path))
+			var reports = Directory.GetFiles(Folder, "*.txt").Select(path => new ErrorReport())
 				.Where(report => ShouldProcessErrorReport?.Invoke(report) ?? true).ToList();
 			if (reports.Count == 0)
 				return;
@@ -123,16 +110,10 @@ namespace Microsoft.AppCenter.Crashes
 			}
 			foreach (var report in reports)
 			{
-				if (userConfirmation == UserConfirmation.DontSend)
-				{
-					File.Delete(Path.Combine(Folder, report.Id + ".txt"));
-					continue;
-				}
 				GetErrorAttachments?.Invoke(report);
-				SendingErrorReport?.Invoke(null, new SendingErrorReportEventArgs { Report = report });
+				SendingErrorReport?.Invoke(null, new SendingErrorReportEventArgs());
 				FailedToSendErrorReport?.Invoke(null, new FailedToSendErrorReportEventArgs
 				{
-					Report = report,
 					Exception = new InvalidOperationException("No App Center service is reachable from here; the report stays pending."),
 				});
 			}

@@ -1,8 +1,7 @@
 // Stands in for Caliburn.Micro's WPF Message.Attach (the Caliburn.Micro package is not served): parses
 // "[Event Name] = [Action Method(args)]" and, when the element raises the event, calls the method on the
-// element's view model, passing $source (the element), $eventArgs, $dataContext or the literal text.
+// element's view model, passing $source (the element).
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -28,19 +27,16 @@ namespace Caliburn.Micro
 			if (d is not FrameworkElement element || e.NewValue is not string text)
 				return;
 
-			foreach (string part in text.Split(';').Where(p => !string.IsNullOrWhiteSpace(p)))
-			{
-				Match match = MessagePattern.Match(part);
-				if (!match.Success)
-					throw new FormatException($"Message.Attach cannot read '{part}'.");
+			Match match = MessagePattern.Match(text);
+			if (!match.Success)
+				throw new FormatException($"Message.Attach cannot read '{text}'.");
 
-				EventInfo eventInfo = element.GetType().GetEvent(match.Groups["event"].Value)
-					?? throw new ArgumentException($"{element.GetType()} has no event {match.Groups["event"].Value}.");
-				string[] args = match.Groups["args"].Value.Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
+			EventInfo eventInfo = element.GetType().GetEvent(match.Groups["event"].Value)
+				?? throw new ArgumentException($"{element.GetType()} has no event {match.Groups["event"].Value}.");
+			string[] args = match.Groups["args"].Value.Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
 
-				Trigger trigger = new Trigger(element, match.Groups["method"].Value, args);
-				eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, trigger, typeof(Trigger).GetMethod(nameof(Trigger.Raised))));
-			}
+			Trigger trigger = new Trigger(element, match.Groups["method"].Value, args);
+			eventInfo.AddEventHandler(element, Delegate.CreateDelegate(eventInfo.EventHandlerType, trigger, typeof(Trigger).GetMethod(nameof(Trigger.Raised))));
 		}
 
 		internal static void Invoke(object target, MethodInfo method, object[] args)
@@ -72,18 +68,8 @@ namespace Caliburn.Micro
 					.FirstOrDefault(m => m.Name == _methodName && m.GetParameters().Length == _args.Length)
 					?? throw new MissingMethodException(target?.GetType().FullName, _methodName);
 
-				ParameterInfo[] parameters = method.GetParameters();
-				object[] values = new object[_args.Length];
-				for (int i = 0; i < _args.Length; i++)
-				{
-					values[i] = _args[i].ToLowerInvariant() switch
-					{
-						"$source" => _element,
-						"$eventargs" => e,
-						"$datacontext" => target,
-						_ => TypeDescriptor.GetConverter(parameters[i].ParameterType).ConvertFromInvariantString(_args[i].Trim('\'')),
-					};
-				}
+				object[] values = _args.Select(arg => string.Equals(arg, "$source", StringComparison.OrdinalIgnoreCase)
+					? _element : throw new NotSupportedException($"Message.Attach argument {arg}")).ToArray();
 				Invoke(target, method, values);
 			}
 		}

@@ -1,8 +1,8 @@
 // Stands in for Caliburn.Micro's WPF ViewModelBinder, ConventionManager and View.Model (the
 // Caliburn.Micro package is not served): sets the view's DataContext, binds each x:Name element to the
-// view model member of that name (properties by the element's usual property, methods as the
-// element's action guarded by Can<Name>), shows a view model placed in View.Model, and attaches the
-// view to the view model.
+// view model member of that name (a check box's IsChecked, a text block's Text, a content control's
+// View.Model; a method as a button's action guarded by Can<Name>), shows a view model placed in
+// View.Model, and attaches the view to the view model.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,88 +89,27 @@ namespace Caliburn.Micro
 			DependencyProperty target;
 			switch (element)
 			{
-				case Selector selector:
-					target = ItemsControl.ItemsSourceProperty;
-					BindSelectedItem(viewModelType, selector, property.Name);
-					break;
-				case ItemsControl _:
-					target = ItemsControl.ItemsSourceProperty;
-					break;
 				case ToggleButton _:
 					target = ToggleButton.IsCheckedProperty;
 					break;
-				case ButtonBase _:
-					target = ContentControl.ContentProperty;
-					break;
 				case ContentControl _:
-					target = property.PropertyType.IsValueType || property.PropertyType == typeof(string)
-						? ContentControl.ContentProperty
-						: View.ModelProperty;
-					break;
-				case TextBox _:
-					target = TextBox.TextProperty;
+					target = View.ModelProperty;
 					break;
 				case TextBlock _:
 					target = TextBlock.TextProperty;
 					break;
-				case Image _:
-					target = Image.SourceProperty;
-					break;
-				case RangeBase _:
-					target = RangeBase.ValueProperty;
-					break;
 				default:
-					// Any other element shows or hides with a bool of its name.
-					target = UIElement.VisibilityProperty;
-					break;
+					return;
 			}
 
 			// A binding written in the view wins over the convention.
-			if (BindingOperations.IsDataBound(element, target)
-				|| target == UIElement.VisibilityProperty && property.PropertyType != typeof(bool))
+			if (BindingOperations.IsDataBound(element, target))
 				return;
 
 			BindingOperations.SetBinding(element, target, new Binding(property.Name)
 			{
-				Mode = property.CanWrite && target != UIElement.VisibilityProperty && target != View.ModelProperty
-					? BindingMode.TwoWay : BindingMode.OneWay,
-				Converter = target == UIElement.VisibilityProperty ? new BooleanToVisibilityConverter() : null,
+				Mode = property.CanWrite && target != View.ModelProperty ? BindingMode.TwoWay : BindingMode.OneWay,
 			});
-
-			// Items that are view models show their own views; plain values show as text.
-			Type itemType = property.PropertyType.GetInterfaces().Concat(new[] { property.PropertyType })
-				.FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))
-				?.GetGenericArguments()[0];
-			if (element is ItemsControl items && items.ItemTemplate == null && string.IsNullOrEmpty(items.DisplayMemberPath)
-				&& itemType != null && !itemType.IsValueType && itemType != typeof(string))
-				items.ItemTemplate = ViewPerItemTemplate();
-		}
-
-		/// <summary>
-		/// Drives -> SelectedDrive, ActiveDrive or CurrentDrive, whichever the view model has.
-		/// </summary>
-		static void BindSelectedItem(Type viewModelType, Selector selector, string itemsName)
-		{
-			string singular = itemsName.EndsWith("ies") ? itemsName.Substring(0, itemsName.Length - 3) + "y"
-				: itemsName.EndsWith("s") ? itemsName.Substring(0, itemsName.Length - 1) : itemsName;
-			PropertyInfo selected = new[] { "Selected", "Active", "Current" }
-				.Select(prefix => viewModelType.GetProperty(prefix + singular))
-				.FirstOrDefault(p => p != null);
-			if (selected != null && !BindingOperations.IsDataBound(selector, Selector.SelectedItemProperty))
-				BindingOperations.SetBinding(selector, Selector.SelectedItemProperty, new Binding(selected.Name) { Mode = BindingMode.TwoWay });
-		}
-
-		/// <summary>
-		/// Each item of a list shows its own view model's view.
-		/// </summary>
-		static DataTemplate ViewPerItemTemplate()
-		{
-			FrameworkElementFactory host = new FrameworkElementFactory(typeof(ContentControl));
-			host.SetBinding(View.ModelProperty, new Binding());
-			host.SetValue(Control.IsTabStopProperty, false);
-			host.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch);
-			host.SetValue(Control.VerticalContentAlignmentProperty, VerticalAlignment.Stretch);
-			return new DataTemplate { VisualTree = host };
 		}
 
 		static bool BindAction(object viewModel, FrameworkElement element)

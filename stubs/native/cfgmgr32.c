@@ -1,9 +1,9 @@
 /*
  * Stand-in for Windows' cfgmgr32.dll (the Configuration Manager), which Mono on Linux lacks.
  * It answers the calls IXDEFEN.Devices declares as a machine with no devices of interest would:
- * the device tree is the root devnode alone, there are no setup or interface classes, no device
- * interfaces and no properties; notification registrations succeed and never fire. No device is
- * emulated.
+ * the device tree is the root devnode alone, whose only property is its instance ID; there are no
+ * setup or interface classes and no device interfaces; notification registrations succeed and never
+ * fire. No device is emulated.
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -139,24 +139,54 @@ CONFIGRET CM_Get_Class_Property_ExW(GUID *class_guid, DEVPROPKEY *key, uint32_t 
     return CR_NO_SUCH_REGISTRY_KEY;
 }
 
-/* The root carries no properties. */
+/* DEVPKEY_Device_InstanceId, the one property the root carries. */
+static const DEVPROPKEY instance_id_key = { { 0x78C34FC8, 0x104A, 0x4ACA, { 0x9E, 0xA4, 0x52, 0x4D, 0x52, 0x99, 0x6E, 0x57 } }, 256 };
+#define DEVPROP_TYPE_STRING 0x12
+
+static int is_instance_id_key(const DEVPROPKEY *key)
+{
+    const uint8_t *a = (const uint8_t *)key, *b = (const uint8_t *)&instance_id_key;
+    size_t i;
+    for (i = 0; i < sizeof(DEVPROPKEY); i++)
+        if (a[i] != b[i])
+            return 0;
+    return 1;
+}
+
 CONFIGRET CM_Get_DevNode_Property_Keys(uintptr_t devnode, DEVPROPKEY *keys, int *count, int flags)
 {
     if (devnode != root)
         return CR_INVALID_DEVNODE;
     if (!count)
         return CR_INVALID_POINTER;
-    *count = 0;
+    if (!keys || *count < 1) {
+        *count = 1;
+        return CR_BUFFER_SMALL;
+    }
+    keys[0] = instance_id_key;
+    *count = 1;
     return CR_SUCCESS;
 }
 
 CONFIGRET CM_Get_DevNode_Property(uintptr_t devnode, DEVPROPKEY *key, uint32_t *type, void *buffer, int *size, int flags)
 {
+    int needed = (int)(ROOT_ID_LEN + 1) * 2;
     if (devnode != root)
         return CR_INVALID_DEVNODE;
     if (type)
         *type = 0;
-    return CR_NO_SUCH_VALUE;
+    if (!key || !is_instance_id_key(key))
+        return CR_NO_SUCH_VALUE;
+    if (!type || !size)
+        return CR_INVALID_POINTER;
+    *type = DEVPROP_TYPE_STRING;
+    if (!buffer || *size < needed) {
+        *size = needed;
+        return CR_BUFFER_SMALL;
+    }
+    copy_root_id((WCHAR *)buffer);
+    *size = needed;
+    return CR_SUCCESS;
 }
 
 CONFIGRET CM_Set_DevNode_Property(uintptr_t devnode, DEVPROPKEY *key, uint32_t type, void *buffer, int size, int flags)

@@ -24,6 +24,8 @@ namespace MacDrive.Tests.Devices
                 Assert.Empty(root.Children);
                 Assert.True(provider.Devices.TryGet(root.InstanceID, out _));
                 Assert.False(provider.Devices.TryGet(@"USBSTOR\DISK\0", out _));
+                Assert.False(provider.DeviceInterfaces.TryGet(@"\\?\no#such#interface", out _));
+                Assert.Equal(root.InstanceID, root.Properties[PropertyKeys.DEVPKEY_Device_InstanceId]);
 
                 using (var events = provider.CreateDeviceInterfaceEventsSource(DeviceInterfaceClasses.GUID_DEVINTERFACE_VOLUME))
                     events.Start();

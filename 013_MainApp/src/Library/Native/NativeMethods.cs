@@ -12,7 +12,7 @@ namespace MainApp.Library.Native
         [DllImport("shell32.dll")]
         internal static extern uint SHChangeNotifyRegister(IntPtr hwnd, SHCNRF fSources, SHCNE fEvents, uint wMsg, int cEntries, [In] SHChangeNotifyEntry[] pshcne);
 
-        [DllImport("shell32.dll")]
+        [DllImport("shell32.dll", EntryPoint = "SHChangeNotifyDeregister")]
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool SHChangeNotifyUnregister(uint ulID);
 
