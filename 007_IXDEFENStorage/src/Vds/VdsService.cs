@@ -75,33 +75,21 @@ namespace IXDEFEN.Storage.Vds
             });
         }
 
-        public void QueryAllDisks(Action<ComObject> callback)
+        public void QueryAllDisks(Action<ComObject> callback) => QueryAllPackObjects(pack => pack.QueryDisks(), callback);
+
+        public void QueryAllVolumes(Action<ComObject> callback) => QueryAllPackObjects(pack => pack.QueryVolumes(), callback);
+
+        private void QueryAllPackObjects(Func<IVdsPack, IEnumVdsObject> query, Action<ComObject> callback)
         {
             _vdsQueue.VerifyIsInQueue();
 
             QueryPacks(pack =>
             {
-                using (EnumVdsObject disks = EnumVdsObject.Wrap(pack.Interface.QueryDisks()))
+                using (EnumVdsObject objects = EnumVdsObject.Wrap(query(pack.Interface)))
                 {
-                    foreach (ComObject disk in disks)
+                    foreach (ComObject vdsObject in objects)
                     {
-                        callback(disk);
-                    }
-                }
-            });
-        }
-
-        public void QueryAllVolumes(Action<ComObject> callback)
-        {
-            _vdsQueue.VerifyIsInQueue();
-
-            QueryPacks(pack =>
-            {
-                using (EnumVdsObject volumes = EnumVdsObject.Wrap(pack.Interface.QueryVolumes()))
-                {
-                    foreach (ComObject volume in volumes)
-                    {
-                        callback(volume);
+                        callback(vdsObject);
                     }
                 }
             });
