@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using System.Xml.Linq;
 using IXDEFEN.Core;
 using IXDEFEN.Devices.Storage;
@@ -85,15 +86,20 @@ namespace MainApp.Library
 				}
 				catch { }
 
-				// Other processes may keep reading or delete the record while it is being loaded.
-				using (var documentStream = new FileStream(info, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete))
+				// Other processes may keep reading or delete the record while it is being loaded. A
+				// record that is locked or not yet fully written is skipped until the next scan.
+				XDocument document;
+				try
 				{
-					var document = XDocument.Load(documentStream);
-
-					// Lazy iterator: a malformed record throws out of the enumeration and ends the
-					// scan.
-					yield return new ImagedVolumeInfo(document);
+					using (var documentStream = new FileStream(info, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete))
+						document = XDocument.Load(documentStream);
 				}
+				catch (IOException) { continue; }
+				catch (XmlException) { continue; }
+
+				// Lazy iterator: a record missing its attributes throws out of the enumeration and
+				// ends the scan.
+				yield return new ImagedVolumeInfo(document);
 			}
 		}
 

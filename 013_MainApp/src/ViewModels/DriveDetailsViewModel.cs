@@ -472,7 +472,7 @@ namespace MainApp.ViewModels
                     UpdateEncryptionDetails();
                 }
 
-                UpdateSizeInfoAsync();
+                UpdateAsync();
             }
 
             return Task.CompletedTask;

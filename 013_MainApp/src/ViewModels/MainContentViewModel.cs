@@ -81,25 +81,31 @@ namespace MainApp.ViewModels
 			await UpdateContentsAsync();
 		}
 
+		readonly object _contentsLock = new object();
+
 		Task UpdateContentsAsync()
 		{
 			return Task.Run(() =>
 			{
-				var previousAnyDrives = AnyDrives;
-				var volumes = _driveInfosService.SupportedVolumes;
-				var anyDrives = volumes.Any();
+				// One run at a time, so a view load and a volume message don't both build contents.
+				lock (_contentsLock)
+				{
+					var previousAnyDrives = AnyDrives;
+					var volumes = _driveInfosService.SupportedVolumes;
+					var anyDrives = volumes.Any();
 
-				// Contents is replaced only on the first run or when drives go from none to some
-				// or back. While drives only change, the existing list handles those changes
-				// itself.
-				if (Contents != null && previousAnyDrives == anyDrives)
-					return;
+					// Contents is replaced only on the first run or when drives go from none to some
+					// or back. While drives only change, the existing list handles those changes
+					// itself.
+					if (Contents != null && previousAnyDrives == anyDrives)
+						return;
 
-				AnyDrives = anyDrives;
+					AnyDrives = anyDrives;
 
-				Contents = !AnyDrives ?
-					(Screen)new NoDrivesViewModel() :
-					new DrivesListViewModel(_windowManager, _eventAggregator, _driveInfosService);
+					Contents = !AnyDrives ?
+						(Screen)new NoDrivesViewModel() :
+						new DrivesListViewModel(_windowManager, _eventAggregator, _driveInfosService);
+				}
 			});
 		}
 

@@ -52,6 +52,7 @@ namespace MainApp.Modules.MountSelector.ViewModels
 				process.WaitForExit();
 
 				var exitCode = process.ExitCode;
+				process.Dispose();
 				// A nonzero exit code is read as an HRESULT, a positive one as a Win32 error code, and
 				// thrown, so the continuation sees a faulted task and shows the error page.
 				if (exitCode != 0)
