@@ -255,6 +255,13 @@ namespace ApfsPasswordLibrary
 
 		public void Dispose()
 		{
+			// Detached first, so a volume change still arriving finds the storage and the queue.
+			if (_volumeSwitchMonitor != null)
+			{
+				_volumeSwitchMonitor.VolumeChanged -= OnApfsVolumeChanged;
+				_volumeSwitchMonitor.Dispose();
+			}
+
 			if (_storage != null)
 			{
 				_storage.VolumeArrived -= OnVolumeArrived;
@@ -283,12 +290,6 @@ namespace ApfsPasswordLibrary
 				_events = null;
 			}
 				
-			if (_volumeSwitchMonitor != null)
-			{
-				_volumeSwitchMonitor.VolumeChanged -= OnApfsVolumeChanged;
-				_volumeSwitchMonitor.Dispose();
-			}
-
 			// Disposing the gate releases the mutex, so another process can take over.
 			if (gate != null)
 			{

@@ -34,13 +34,17 @@ public static class IJobBuilderExtensions
         where TPayload : global::Google.Protobuf.IMessage, new()
     {
         EnsureRegistered<TPayload>(builder);
-        // Status has no null branch: a null payload ends in the throw, whose message then fails
-        // itself on payload.GetType().
+        // A status without a payload reaches the callback as default.
         builder.OnStatus(payload =>
         {
             if (payload is TPayload typedPayload)
             {
                 callback(typedPayload);
+                return;
+            }
+            if (payload == null)
+            {
+                callback(default);
                 return;
             }
             throw new InvalidOperationException($"Expected payload of type {typeof(TPayload).FullName} but received payload of type {payload.GetType().FullName}.");

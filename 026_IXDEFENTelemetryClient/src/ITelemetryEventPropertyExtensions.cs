@@ -70,7 +70,8 @@ namespace IXDEFEN.Telemetry.Client
             // See custom formats for TimeSpan here:
             // https://learn.microsoft.com/en-
             // us/dotnet/standard/base-types/custom-timespan-format-strings#the-ss-specifier
-            telemetryEvent.AddProperty(key, value.ToString(@"hh\:mm\:ss"));
+            // A span of a day or more keeps its days in front, e.g. 1.02:00:00.
+            telemetryEvent.AddProperty(key, value.ToString(value.Days != 0 ? @"d\.hh\:mm\:ss" : @"hh\:mm\:ss"));
 
             return telemetryEvent;
         }
