@@ -69,11 +69,11 @@ namespace IXDEFEN.RocketApp
             {
                 return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoaming).FilePath;
             }
-            catch (ConfigurationErrorsException)
+            catch (ConfigurationErrorsException e)
             {
-                // The roaming level itself may be the corrupt one, so the combined level is tried
-                // for a path.
-                return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
+                // The roaming level itself may be the corrupt one; the combined level reads it too,
+                // so the exception's own file is taken first.
+                return e.Filename ?? ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
             }
         }
     }

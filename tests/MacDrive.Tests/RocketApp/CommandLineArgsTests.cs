@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.IO;
 using IXDEFEN.RocketApp;
 using IXDEFEN.Telemetry;
 using Xunit;
@@ -29,6 +31,25 @@ namespace MacDrive.Tests.RocketApp
             // crash reporter launches.
             Assert.True(CrashReporter.IsAppCrashReportingInstance(new[] { "/lang", "de", "/telemetry:crashreporter" }));
             Assert.False(CrashReporter.IsAppCrashReportingInstance(new[] { "/lang", "de" }));
+        }
+
+        class UserSettings : ApplicationSettingsBase { }
+
+        [Fact]
+        public void CorruptRoamingUserSettingsAreRepairedAtStart()
+        {
+            string path = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoaming).FilePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "<configuration><userSettings");
+            try
+            {
+                CorruptUserSettingsBootstrapperExtensions.ConfigureCorruptUserSettingsRepair(null, new UserSettings());
+                Assert.False(File.Exists(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
