@@ -27,7 +27,8 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 			_pageContext = context;
 			_pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
 			// Back and Cancel are enabled only after the properties have been loaded.
-			_pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
+			_pageContext.Navigator.Elements.Back.State = NavigationElementState.Disabled;
+			_pageContext.Navigator.Elements.Cancel.State = NavigationElementState.Disabled;
 			_pageContext.Navigator.Elements.Finish.State = NavigationElementState.Disabled;
 
 			_pageContext.Navigator.Elements.Next.Invoked += ( s, e ) =>
@@ -38,19 +39,25 @@ namespace IXDEFEN.Licenses.UI.ViewModels
 			_wizard.WindowViewModel.IsBusy = true;
 			_ = System.Threading.Tasks.Task.Run( () =>
 			   {
-				   // These setters run on a worker thread and raise change notifications from
-				   // there.
-				   SerialNumber = (string)_wizard.CurrentFlow.GetProperty( "serialNumber" );
-				   ComputerID = (string)_wizard.CurrentFlow.GetProperty( "computerID" );
-				   // If either property read throws, IsBusy stays true and the buttons are never
-				   // re-enabled.
-				   _wizard.WindowViewModel.IsBusy = false;
-				   OnUIThread( () =>
-				  {
-					  _pageContext.Navigator.Elements.Back.State = NavigationElementState.Enabled;
-					  _pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
-					  _pageContext.Navigator.Elements.Cancel.State = NavigationElementState.Enabled;
-				  } );
+				   try
+				   {
+					   // These setters run on a worker thread and raise change notifications from
+					   // there.
+					   SerialNumber = (string)_wizard.CurrentFlow.GetProperty( "serialNumber" );
+					   ComputerID = (string)_wizard.CurrentFlow.GetProperty( "computerID" );
+				   }
+				   finally
+				   {
+					   // Also when a property read throws, the wizard stops being busy and the
+					   // buttons are enabled again.
+					   _wizard.WindowViewModel.IsBusy = false;
+					   OnUIThread( () =>
+					  {
+						  _pageContext.Navigator.Elements.Back.State = NavigationElementState.Enabled;
+						  _pageContext.Navigator.Elements.Next.State = NavigationElementState.Enabled;
+						  _pageContext.Navigator.Elements.Cancel.State = NavigationElementState.Enabled;
+					  } );
+				   }
 			   } );
 		}
 
