@@ -3,11 +3,12 @@ using System.Collections.Generic;
 namespace IXDEFEN.Devices
 {
     /// <summary>
-    /// Bus types counted from 0; MaximumInterfaceType is only an upper bound.
+    /// Bus types counted from 0 (Internal), with Undefined at -1; MaximumInterfaceType is only an
+    /// upper bound.
     /// </summary>
     public enum INTERFACE_TYPE
     {
-        InterfaceTypeUndefined = 0,
+        InterfaceTypeUndefined = -1,
         Internal,
         Isa,
         Eisa,
