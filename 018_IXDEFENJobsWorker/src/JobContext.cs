@@ -8,7 +8,7 @@ namespace IXDEFEN.Jobs.Worker;
 /// <summary>
 /// Per-job state handed to handlers; the pipeline owns it and disposes it when the job finishes.
 /// </summary>
-internal class JobContext : IJobContext
+internal class JobContext : IJobContext, IDisposable
 {
     private readonly WorkerPipeline _pipeline;
     private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();

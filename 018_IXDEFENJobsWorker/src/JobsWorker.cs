@@ -64,6 +64,8 @@ public class JobsWorker : Disposable
     protected override void Dispose(bool disposing)
     {
         _pipeline.Dispose();
+        if (ServiceProvider.GetService<TraceListener>() is { } traceListener)
+            Trace.Listeners.Remove(traceListener);
         (ServiceProvider as IDisposable)?.Dispose();
     }
 }

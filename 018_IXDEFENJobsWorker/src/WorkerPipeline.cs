@@ -87,7 +87,7 @@ internal class WorkerPipeline : Disposable, IStartable, IPipeline
     public async Task<IMessage> RequestAsync(IMessage payload)
     {
         var jobID = Guid.NewGuid();
-        var jobContext = new JobContext(this, jobID, payload);
+        using var jobContext = new JobContext(this, jobID, payload);
         return await Invoke(payload, jobContext);
     }
 
