@@ -56,14 +56,17 @@ namespace IXDEFEN.RocketApp
         {
             this.RegisterHandler(typeof(TInterface), null, container =>
             {
-                // TryGetValue followed by indexer assignment is not atomic, so two threads
-                // resolving at once may both call the factory, with the last result kept.
-                if (!_instantiatedFromFactories.TryGetValue(typeof(TInterface), out object value))
+                // The lookup and the factory run under one lock, so two threads resolving at once
+                // get the same instance and the factory runs once.
+                lock (_instantiatedFromFactories)
                 {
-                    value = factory.Invoke();
-                    _instantiatedFromFactories[typeof(TInterface)] = value;
+                    if (!_instantiatedFromFactories.TryGetValue(typeof(TInterface), out object value))
+                    {
+                        value = factory.Invoke();
+                        _instantiatedFromFactories[typeof(TInterface)] = value;
+                    }
+                    return value;
                 }
-                return value;
             });
             return this;
         }
