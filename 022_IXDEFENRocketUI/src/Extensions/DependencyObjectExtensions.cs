@@ -17,11 +17,11 @@ namespace IXDEFEN.RocketUI.Extensions
             while (stack.Any())
             {
                 var current = stack.Pop();
-                if (childName == (current as FrameworkElement)?.Name)
+                if (childName == (current as FrameworkElement)?.Name && current is T match)
                 {
-                    // The first element with a matching name is cast to T without a type check, so
-                    // a match of a different type throws InvalidCastException.
-                    return (T)current;
+                    // The first element with a matching name and type is returned; a match of a
+                    // different type is passed over and the search goes on below it.
+                    return match;
                 }
 
                 var currentCount = VisualTreeHelper.GetChildrenCount(current);

@@ -334,8 +334,8 @@ namespace IXDEFEN.RocketUI.Windows
         /// </summary>
         private Point ScreenPointFromParam(IntPtr param)
         {
-            int lo = (short)(param.ToInt32() & 0xFFFF);
-            int hi = (short)((param.ToInt32() >> 16) & 0xFFFF);
+            int lo = (short)(param.ToInt64() & 0xFFFF);
+            int hi = (short)((param.ToInt64() >> 16) & 0xFFFF);
             return new Point(lo, hi);
         }
 
@@ -577,13 +577,13 @@ namespace IXDEFEN.RocketUI.Windows
 
         protected override void OnContentRendered(EventArgs e)
         {
-            // The base method is not called here, so the ContentRendered event is not raised for
-            // this window.
+            base.OnContentRendered(e);
             _contentRendered = true;
         }
 
         protected override void OnLocationChanged(EventArgs e)
         {
+            base.OnLocationChanged(e);
             // Moves before the first render come from startup placement, not from the user.
             if (_contentRendered && !_locationChangingInternally)
             {
