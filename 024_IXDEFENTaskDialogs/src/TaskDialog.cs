@@ -436,6 +436,7 @@ namespace IXDEFEN.TaskDialogs
                 return new TaskDialogResult()
                 {
                     ButtonResult = (TaskDialogButtonID)pnButton,
+                    RadioButtonResult = (TaskDialogButtonID)pnRadioButton,
                     VerificationFlagChecked = pfVerificationFlagClicked,
                 };
             }

@@ -12,6 +12,8 @@ namespace IXDEFEN.TaskDialogs
 
         public TaskDialogButtonID ButtonResult { get; internal set; }
 
+        public TaskDialogButtonID RadioButtonResult { get; internal set; }
+
         public bool VerificationFlagChecked { get; internal set; }
     }
 }

@@ -7,7 +7,7 @@ namespace IXDEFEN.TaskDialogs
     /// <summary>
     /// Wraps the dialog's window handle and is created anew for each notification. Messages are
     /// posted, so these methods return before the dialog applies the change, and the post results
-    /// are ignored.
+    /// are ignored. Element texts are sent instead, so their strings outlive the dialog's reading.
     /// </summary>
     public class TaskDialogWindow
     {
@@ -31,9 +31,9 @@ namespace IXDEFEN.TaskDialogs
             return NativeMethods.PostMessage(this.Handle, (uint)Msg, wParam, lParam);
         }
 
-        private bool PostMessage(TDM Msg, TDE wParam, [MarshalAs(UnmanagedType.LPWStr)] string lParam)
+        private IntPtr SendMessage(TDM Msg, TDE wParam, [MarshalAs(UnmanagedType.LPWStr)] string lParam)
         {
-            return NativeMethods.PostMessage(this.Handle, (uint)Msg, (IntPtr)(uint)wParam, lParam);
+            return NativeMethods.SendMessage(this.Handle, (uint)Msg, (IntPtr)(uint)wParam, lParam);
         }
 
         public IntPtr Handle { get; private set; }
@@ -53,12 +53,12 @@ namespace IXDEFEN.TaskDialogs
 
         public void SetMainInstruction(string text)
         {
-            this.PostMessage(TDM.SET_ELEMENT_TEXT, TDE.MAIN_INSTRUCTION, text);
+            this.SendMessage(TDM.SET_ELEMENT_TEXT, TDE.MAIN_INSTRUCTION, text);
         }
 
         public void SetContentText(string text)
         {
-            this.PostMessage(TDM.SET_ELEMENT_TEXT, TDE.CONTENT, text);
+            this.SendMessage(TDM.SET_ELEMENT_TEXT, TDE.CONTENT, text);
         }
 
         public void ClickButton(TaskDialogButtonID button)

@@ -52,7 +52,11 @@ namespace IXDEFEN.TaskDialogs.Native
         [DllImport("User32")]
         public static extern bool PostMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
 
-        [DllImport("User32")]
-        public static extern bool PostMessage(IntPtr hWnd, uint Msg, IntPtr wParam, [MarshalAs(UnmanagedType.LPWStr)] string lParam);
+        /// <summary>
+        /// Sent, not posted: the call returns only after the dialog has handled the message, so the
+        /// string marshalled for lParam is still alive while it is read.
+        /// </summary>
+        [DllImport("User32", CharSet = CharSet.Unicode)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, [MarshalAs(UnmanagedType.LPWStr)] string lParam);
     }
 }
