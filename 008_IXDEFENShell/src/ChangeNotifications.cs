@@ -212,7 +212,8 @@ namespace IXDEFEN.Shell
 
         /// <summary>
         /// Runs from both Dispose and the finalizer. Deregistration comes first so the shell stops
-        /// posting before the window goes. Zeroing the handle makes a repeated call skip it.
+        /// posting before the window goes. Zeroing the handle makes a repeated call skip it. The
+        /// pidl and window are released here only on Dispose; otherwise their own finalizers do it.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -222,8 +223,11 @@ namespace IXDEFEN.Shell
                 _notificationHandle = 0;
             }
 
-            _pidlDrives?.Dispose();
-            _messageWindow?.Dispose();
+            if (disposing)
+            {
+                _pidlDrives?.Dispose();
+                _messageWindow?.Dispose();
+            }
         }
     }
 }

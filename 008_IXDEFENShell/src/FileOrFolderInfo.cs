@@ -71,7 +71,7 @@ namespace IXDEFEN.Shell
             lock (IconSyncRoot)
             {
                 // Only info.iIcon, the item's index in the system image list, is taken from this
-                // call.
+                // call; the icon handle it also returns is destroyed at once.
                 if (NativeMethods.SHGetFileInfo(
                         _path,
                         FILE_ATTRIBUTE.NONE,
@@ -81,6 +81,7 @@ namespace IXDEFEN.Shell
                 {
                     throw new InvalidOperationException();
                 }
+                NativeMethods.DestroyIcon(info.hIcon);
 
                 // Interface id the image list is requested as; it must match the declared type of
                 // imageList.
