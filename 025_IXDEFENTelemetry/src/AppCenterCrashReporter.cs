@@ -75,8 +75,8 @@ namespace IXDEFEN.Telemetry
 
             AppCenter.Start(appSecret, typeof(Crashes));
 
-            // The task completes only when the dialog closes: true if it closed on Yes, false
-            // otherwise.
+            // The task completes only when the dialog closes: true if the user chose to send,
+            // false if it closed on Don't Send.
             return _taskCompletionSource.Task;
         }
 
@@ -108,7 +108,8 @@ namespace IXDEFEN.Telemetry
 
             _taskDialog.ButtonClicked += (sender, e) => {
                 // Cancelling keeps the dialog open on Yes so it can show progress. Don't Send is
-                // not cancelled, so the dialog closes and Show returns.
+                // not cancelled, so the dialog closes and Show returns No; after Yes it closes
+                // from a later page's Cancel or Close.
                 if (e.ButtonID == TaskDialogButtonID.Yes) {
                     e.Cancelled = true;
                     ShowProgressPage();
@@ -120,7 +121,7 @@ namespace IXDEFEN.Telemetry
             _mainThreadDispatcher.BeginInvoke((Action)(() => {
                 var result = _taskDialog.Show();
                 _taskCompletionSource.SetResult(
-                    result.ButtonResult == TaskDialogButtonID.Yes);
+                    result.ButtonResult != TaskDialogButtonID.No);
             }));
         }
 

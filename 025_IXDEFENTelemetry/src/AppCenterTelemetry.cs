@@ -31,7 +31,7 @@ namespace IXDEFEN.Telemetry
                 _settingsKey = settingsKeyRoot.OpenSubKey(settingsKeyPath);
 
                 // Read once here, so changing the test tag later needs a new instance.
-                _testValue = (string)_settingsKey.GetValue("TestProperty");
+                _testValue = (string)_settingsKey?.GetValue("TestProperty");
 
                 Initializer.Initialize(appID);
                 Microsoft.AppCenter.Analytics.Analytics.SetEnabledAsync(IsEnabled);
@@ -64,8 +64,9 @@ namespace IXDEFEN.Telemetry
         {
             get
             {
-                // Read from the registry on every access; a missing value counts as disabled.
-                _isEnabled = ((int?)_settingsKey.GetValue("IsEnabled")).GetValueOrDefault() != 0;
+                // Read from the registry on every access; a missing key or value counts as
+                // disabled.
+                _isEnabled = ((int?)_settingsKey?.GetValue("IsEnabled")).GetValueOrDefault() != 0;
                 return _isEnabled;
             }
 

@@ -159,14 +159,19 @@ namespace IXDEFEN.Telemetry
 			Dispose(false);
 		}
 		/// <summary>
-		/// Releases the registry handle opened by the registry-backed constructor; without a
-		/// settings path there is nothing to release.
+		/// Releases the registry handle opened by the registry-backed constructor, if any, and on
+		/// Dispose the channel and configuration the constructor created.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
 			if (_settingsKeyPath != null)
 			{
 				_settingsKey?.Dispose();
+			}
+			if (disposing)
+			{
+				_config.TelemetryChannel?.Dispose();
+				_config.Dispose();
 			}
 		}
 		public void Dispose()

@@ -15,10 +15,10 @@ namespace IXDEFEN.Telemetry
         /// </summary>
         public static string ApproximateSizeInGB(long size)
         {
-            // Floors log2 of (GB + 1) and squares it. For 10 GB: 10 + 1 = 11, log2 = 3.46, floor
-            // 3, squared = "9 GB". Anything under 2 GB gives "1 GB".
+            // Floors log2 of (GB + 1) and raises 2 to it. For 10 GB: 10 + 1 = 11, log2 = 3.46,
+            // floor 3, 2^3 = "8 GB". Anything under 3 GB gives "2 GB".
             var sizeInGB = (long)Math.Pow(
-                Math.Floor(Math.Log(Math.Max(size / _oneGB, 1) + 1, 2)), 2);
+                2, Math.Floor(Math.Log(Math.Max(size / _oneGB, 1) + 1, 2)));
 
             return string.Format("{0:N0} GB", sizeInGB);
         }
@@ -33,9 +33,9 @@ namespace IXDEFEN.Telemetry
 
             var unitIndex = 0;
 
-            // Divides while the value is an exact multiple of 1024 above 1024. 2048 gives "2 KB",
-            // 1048576 gives "1,024 KB", and 1024 stays "1,024".
-            while ((unitIndex + 1) < units.Length && value > 1024 && (value % 1024) == 0) {
+            // Divides while the value is an exact multiple of 1024 from 1024 up. 2048 gives "2 KB",
+            // 1048576 gives "1 MB", and 1024 gives "1 KB".
+            while ((unitIndex + 1) < units.Length && value >= 1024 && (value % 1024) == 0) {
                 unitIndex++;
                 value /= 1024;
             }
@@ -53,13 +53,13 @@ namespace IXDEFEN.Telemetry
         /// </summary>
         public static string ApproximatePercent(long value, long total)
         {
-            var percent = (int)((double)value / total);
+            var percent = (int)((double)value * 100 / total);
 
             // Rounds up to the next multiple of 5 between 5 and 95.
             if (percent > 5 && percent < 95)
                 percent = ((percent + 4) / 5) * 5;
 
-            return percent.ToString("P0");
+            return (percent / 100.0).ToString("P0");
         }
     }
 }
