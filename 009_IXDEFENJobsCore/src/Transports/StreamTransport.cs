@@ -53,14 +53,21 @@ namespace IXDEFEN.Jobs.Core.Transports
 		async Task<FrameHeader?> TryReadFrameHeader()
 		{
 			var headerBytes = new byte[Unsafe.SizeOf<FrameHeader>()];
-			// A single read must return the whole header; a short read is treated as a protocol
-			// error, not retried.
+			// A read may return part of the header, so reads repeat until it is whole; a stream
+			// that ends mid-header is an end-of-stream error.
 			var bytesRead = await ReadingStream.ReadAsync(headerBytes, 0, headerBytes.Length, _readCancellationTokenSource.Token);
 			// Zero bytes means the remote end closed the stream; default gives a null header.
 			if (bytesRead == 0 || _readCancellationTokenSource.Token.IsCancellationRequested)
 				return default;
+			while (bytesRead < headerBytes.Length)
+			{
+				var chunk = await ReadingStream.ReadAsync(headerBytes, bytesRead, headerBytes.Length - bytesRead, _readCancellationTokenSource.Token);
+				if (chunk == 0)
+					break;
+				bytesRead += chunk;
+			}
 			if (bytesRead != headerBytes.Length)
-				throw new InvalidOperationException($"Unexpected frame prefix length: {bytesRead}.");
+				throw new EndOfStreamException($"Unexpected frame prefix length: {bytesRead}.");
 
 			return FrameHeader.FromBytes(headerBytes);
 		}
@@ -91,15 +98,22 @@ namespace IXDEFEN.Jobs.Core.Transports
 		async Task ReadFrameContents(int frameSize)
 		{
 			var frame = new byte[frameSize];
-			// As with the header, the whole payload must arrive in one read, up to 5 MB.
+			// As with the header, the payload of up to 5 MB may arrive over several reads.
 			var bytesRead = await ReadingStream.ReadAsync(frame, 0, frame.Length, _readCancellationTokenSource.Token);
 			if (bytesRead == 0 || _readCancellationTokenSource.Token.IsCancellationRequested)
 			{
 				Stopped?.Invoke(this, EventArgs.Empty);
 				return;
 			}
+			while (bytesRead < frame.Length)
+			{
+				var chunk = await ReadingStream.ReadAsync(frame, bytesRead, frame.Length - bytesRead, _readCancellationTokenSource.Token);
+				if (chunk == 0)
+					break;
+				bytesRead += chunk;
+			}
 			if (bytesRead != frame.Length)
-				throw new InvalidOperationException($"Unexpected frame length: {bytesRead}.");
+				throw new EndOfStreamException($"Unexpected frame length: {bytesRead}.");
 
 			try
 			{
