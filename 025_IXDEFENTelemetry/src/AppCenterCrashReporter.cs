@@ -108,11 +108,13 @@ namespace IXDEFEN.Telemetry
 
             _taskDialog.ButtonClicked += (sender, e) => {
                 // Cancelling keeps the dialog open on Yes so it can show progress. Don't Send is
-                // not cancelled, so the dialog closes and Show returns No; after Yes it closes
-                // from a later page's Cancel or Close.
+                // not cancelled, so the report is dropped, the dialog closes and Show returns No;
+                // after Yes it closes from a later page's Cancel or Close.
                 if (e.ButtonID == TaskDialogButtonID.Yes) {
                     e.Cancelled = true;
                     ShowProgressPage();
+                } else if (e.ButtonID == TaskDialogButtonID.No) {
+                    Crashes.NotifyUserConfirmation(UserConfirmation.DontSend);
                 }
             };
 

@@ -38,10 +38,11 @@ namespace Microsoft.AppCenter.Crashes
 	public delegate void SentErrorReportEventHandler(object sender, SentErrorReportEventArgs e);
 	public delegate void FailedToSendErrorReportEventHandler(object sender, FailedToSendErrorReportEventArgs e);
 
-	public enum UserConfirmation { Send }
+	public enum UserConfirmation { DontSend, Send }
 
 	public class ErrorReport
 	{
+		internal string Path;
 	}
 
 	public class ErrorAttachmentLog
@@ -90,7 +91,7 @@ namespace Microsoft.AppCenter.Crashes
 		{
 			if (!Directory.Exists(Folder))
 				return;
-			var reports = Directory.GetFiles(Folder, "*.txt").Select(path => new ErrorReport())
+			var reports = Directory.GetFiles(Folder, "*.txt").Select(path => new ErrorReport { Path = path })
 				.Where(report => ShouldProcessErrorReport?.Invoke(report) ?? true).ToList();
 			if (reports.Count == 0)
 				return;
@@ -110,6 +111,12 @@ namespace Microsoft.AppCenter.Crashes
 			}
 			foreach (var report in reports)
 			{
+				// A report the user chose not to send is dropped, so it is not offered again.
+				if (userConfirmation == UserConfirmation.DontSend)
+				{
+					File.Delete(report.Path);
+					continue;
+				}
 				GetErrorAttachments?.Invoke(report);
 				SendingErrorReport?.Invoke(null, new SendingErrorReportEventArgs());
 				FailedToSendErrorReport?.Invoke(null, new FailedToSendErrorReportEventArgs
