@@ -47,9 +47,9 @@ namespace IXDEFEN.Storage.Core
 
         protected virtual void Dispose(bool disposing)
         {
-            // Items are taken from the end and disposed one at a time, on both the Dispose and
-            // finalizer paths.
-            while (InternalList.Any())
+            // Items are taken from the end and disposed one at a time, on the Dispose path only; the
+            // finalizer thread leaves the list and its items alone.
+            while (disposing && InternalList.Any())
             {
                 var item = InternalList[InternalList.Count - 1];
                 InternalList.Remove(item);

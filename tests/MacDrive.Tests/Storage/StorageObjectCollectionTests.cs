@@ -60,6 +60,29 @@ namespace MacDrive.Tests.Storage
         }
 
         [Fact]
+        public async Task AFinalizedCollectionLeavesItsItemsToTheirOwners()
+        {
+            var one = new Item(1);
+            WeakReference collection;
+            using (var provider = new StorageProvider())
+                collection = await provider.VdsQueue.InvokeAsync(() =>
+                {
+                    var items = new Items(provider);
+                    items.Merge(new[] { one }, i => { }, i => { });
+                    return new WeakReference(items);
+                });
+            // Once the provider's queue thread has ended, nothing holds the collection.
+            for (var i = 0; collection.IsAlive && i < 100; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+
+            Assert.False(collection.IsAlive);
+            Assert.False(one.IsDisposed);
+        }
+
+        [Fact]
         public void MergeOffTheVdsQueueThrows()
         {
             Assert.Throws<NotVdsThreadException>(() => _items.Merge(new[] { new Item(1) }, i => { }, i => { }));
