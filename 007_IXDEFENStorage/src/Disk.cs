@@ -51,6 +51,7 @@ namespace IXDEFEN.Storage
 
             VDS_DISK_PROP2 properties = GetProperties();
 
+            OriginalObjectID = properties.id;
             Status = properties.status;
             PartitionStyle = properties.PartitionStyle;
             FilePath = properties.pwszDevicePath;
