@@ -178,8 +178,8 @@ namespace IXDEFEN.Storage
 
 
         /// <summary>
-        /// Equal only for the same concrete type at the same offset; the disk is not compared,
-        /// although GetHashCode includes it.
+        /// Equal only for the same concrete type at the same offset on the same disk, as
+        /// GetHashCode also combines disk and offset.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -187,7 +187,7 @@ namespace IXDEFEN.Storage
             {
                 if (otherPartition.GetType().Equals(GetType()))
                 {
-                    return otherPartition.Offset.Equals(Offset);
+                    return otherPartition.Disk.Equals(Disk) && otherPartition.Offset.Equals(Offset);
                 }
             }
 
