@@ -385,11 +385,13 @@ namespace IXDEFEN.Storage
     {
       switch(notification.Event)
       {
-        // The letter set itself is not recomputed here; subscribers only receive the change event.
+        // The letter set is recomputed before subscribers receive the change event.
         case DriveLetterEvent.DriveLetterFreed:
+          AvailableDriveLetters = GetAvailableDriveLetters();
           InvokeAvailableDriveLettersChanged();
           break;
         case DriveLetterEvent.DriveLetterAssigned:
+          AvailableDriveLetters = GetAvailableDriveLetters();
           InvokeAvailableDriveLettersChanged();
           // The event is raised before the volume is updated, but both are posted in queue order,
           // so the volume work here runs before the handler.
