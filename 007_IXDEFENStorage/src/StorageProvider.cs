@@ -392,10 +392,10 @@ namespace IXDEFEN.Storage
           break;
         case DriveLetterEvent.DriveLetterAssigned:
           AvailableDriveLetters = GetAvailableDriveLetters();
-          InvokeAvailableDriveLettersChanged();
-          // The event is raised before the volume is updated, but both are posted in queue order,
-          // so the volume work here runs before the handler.
           Volumes.OnDriveLetterAssigned(notification.VolumeID);
+          // The volume update is queued on the VDS queue, so the event is queued behind it and its
+          // handlers see the updated volume.
+          VdsQueue.InvokeAsync(() => InvokeAvailableDriveLettersChanged());
           break;
         default:
           throw new InvalidOperationException();
