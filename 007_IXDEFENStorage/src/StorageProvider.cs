@@ -9,6 +9,7 @@ using IXDEFEN.Storage.Queues;
 using IXDEFEN.Storage.Vds;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -297,7 +298,8 @@ namespace IXDEFEN.Storage
       VdsQueue.VerifyIsInQueue();
       foreach(var notification in notifications)
       {
-        // A failure in one notification is swallowed so the rest of the batch is still processed.
+        // A failure in one notification is traced and swallowed so the rest of the batch is still
+        // processed.
         try
         {
           switch(notification.Type)
@@ -345,8 +347,9 @@ namespace IXDEFEN.Storage
               break;
           }
         }
-        catch(Exception)
+        catch(Exception exception)
         {
+          Trace.TraceError($"StorageProvider.OnNotify exception: {exception.Message}");
         }
       }
     }
