@@ -135,7 +135,7 @@ namespace IXDEFEN.Storage
         {
 #if DEBUG
             int threadID = Thread.CurrentThread.ManagedThreadId;
-            if (threadID == Application.BackgroundThreadID)
+            if (threadID != Application.BackgroundThreadID)
                 throw new Exception();
 #endif
         }
