@@ -216,8 +216,8 @@ namespace IXDEFEN.Storage
 			// Update detailed information
 			Size = (long) properties.ullSize;
 			// A volume counts as holding system resources when any one of the system, boot,
-			// pagefile or hibernation flags is set.
-			ContainsSystemResources = properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_SYSTEM_VOLUME ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_BOOT_VOLUME ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_PAGEFILE ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_HIBERNATION );
+			// pagefile, hibernation or crash dump flags is set.
+			ContainsSystemResources = properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_SYSTEM_VOLUME ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_BOOT_VOLUME ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_PAGEFILE ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_HIBERNATION ) || properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_CRASHDUMP );
 			IsActive = properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_ACTIVE );
 			IsReadOnly = properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_READONLY );
 			IsHidden = properties.ulFlags.HasFlag( VDS_VOLUME_FLAG.VDS_VF_HIDDEN );

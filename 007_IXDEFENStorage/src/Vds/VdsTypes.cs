@@ -37,6 +37,7 @@ namespace IXDEFEN.Storage.Vds
         VDS_VF_CAN_SHRINK = 0x40,
         VDS_VF_PAGEFILE = 0x80,
         VDS_VF_HIBERNATION = 0x100,
+        VDS_VF_CRASHDUMP = 0x200,
         VDS_VF_INSTALLABLE = 0x400,
         VDS_VF_FORMATTING = 0x1000,
         VDS_VF_NOT_FORMATTABLE = 0x2000,
