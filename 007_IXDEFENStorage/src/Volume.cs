@@ -1090,11 +1090,11 @@ namespace IXDEFEN.Storage
 		/// </summary>
 		public override int GetHashCode()
 		{
-			// The hash uses the first sorted GUID path when there is one. A volume with no path
-			// falls back to the base hash.
+			// The hash uses the first sorted GUID path when there is one, ignoring case as Equals
+			// does. A volume with no path falls back to the base hash.
 			string path = GuidPathNames.FirstOrDefault();
 			if ( path != null )
-				return path.GetHashCode();
+				return StringComparer.OrdinalIgnoreCase.GetHashCode( path );
 
 			return base.GetHashCode();
 		}
