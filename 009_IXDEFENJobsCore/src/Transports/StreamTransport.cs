@@ -59,17 +59,26 @@ namespace IXDEFEN.Jobs.Core.Transports
 			// Zero bytes means the remote end closed the stream; default gives a null header.
 			if (bytesRead == 0 || _readCancellationTokenSource.Token.IsCancellationRequested)
 				return default;
-			while (bytesRead < headerBytes.Length)
-			{
-				var chunk = await ReadingStream.ReadAsync(headerBytes, bytesRead, headerBytes.Length - bytesRead, _readCancellationTokenSource.Token);
-				if (chunk == 0)
-					break;
-				bytesRead += chunk;
-			}
+			bytesRead = await ReadRestAsync(headerBytes, bytesRead);
 			if (bytesRead != headerBytes.Length)
 				throw new EndOfStreamException($"Unexpected frame prefix length: {bytesRead}.");
 
 			return FrameHeader.FromBytes(headerBytes);
+		}
+
+		/// <summary>
+		/// Reads on until the buffer is full or the stream ends; returns the bytes now in it.
+		/// </summary>
+		async Task<int> ReadRestAsync(byte[] buffer, int bytesRead)
+		{
+			while (bytesRead < buffer.Length)
+			{
+				var chunk = await ReadingStream.ReadAsync(buffer, bytesRead, buffer.Length - bytesRead, _readCancellationTokenSource.Token);
+				if (chunk == 0)
+					break;
+				bytesRead += chunk;
+			}
+			return bytesRead;
 		}
 
 		async Task ReadNextFrameAsync()
@@ -105,13 +114,7 @@ namespace IXDEFEN.Jobs.Core.Transports
 				Stopped?.Invoke(this, EventArgs.Empty);
 				return;
 			}
-			while (bytesRead < frame.Length)
-			{
-				var chunk = await ReadingStream.ReadAsync(frame, bytesRead, frame.Length - bytesRead, _readCancellationTokenSource.Token);
-				if (chunk == 0)
-					break;
-				bytesRead += chunk;
-			}
+			bytesRead = await ReadRestAsync(frame, bytesRead);
 			if (bytesRead != frame.Length)
 				throw new EndOfStreamException($"Unexpected frame length: {bytesRead}.");
 
